@@ -1,0 +1,14 @@
+namespace GatewayMisc
+{
+	/// <summary>
+	/// Lever positions: four named corners plus a separate corner value.
+	/// </summary>
+	public enum LeverType
+	{
+		bottomLeft,
+		bottomRight,
+		topLeft,
+		topRight,
+		corner
+	}
+}

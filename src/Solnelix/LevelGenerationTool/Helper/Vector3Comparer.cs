@@ -1,0 +1,26 @@
+/*
+ * Equality comparer for Vector3 dictionary keys that uses Unity's approximate == operator and
+ * Vector3's own hash code.
+ */
+#region Namespaces
+
+using System.Collections.Generic;
+using UnityEngine;
+
+#endregion
+
+namespace Solnelix.LevelGenerationTool.Helper
+{
+    public class Vector3Comparer : IEqualityComparer<Vector3>
+    {
+        public bool Equals(Vector3 _one, Vector3 _two)
+        {
+            return _one == _two;
+        }
+
+        public int GetHashCode(Vector3 _one)
+        {
+            return _one.GetHashCode();
+        }
+    }
+}

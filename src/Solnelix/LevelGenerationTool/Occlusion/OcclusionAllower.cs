@@ -1,0 +1,12 @@
+/*
+ * A component with no fields or methods, usable only as a marker.
+ */
+using Solnelix.LevelGenerationTool.LevelRendering;
+using UnityEngine;
+
+namespace Solnelix.LevelGenerationTool.Occlusion
+{
+    public sealed class OcclusionAllower : MonoBehaviour
+    {
+    }
+}

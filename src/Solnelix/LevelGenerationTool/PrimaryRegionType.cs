@@ -1,0 +1,13 @@
+/*
+ * Region type whose only declared value is None, so all values compare equal.
+ */
+namespace Solnelix.LevelGenerationTool
+{
+	/// <summary>
+	/// Primary region types.
+	/// </summary>
+	public enum PrimaryRegionType
+	{
+		None
+	}
+}

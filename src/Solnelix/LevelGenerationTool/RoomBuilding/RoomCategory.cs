@@ -1,0 +1,12 @@
+namespace Solnelix.LevelGenerationTool.RoomBuilding
+{
+	/// <summary>
+	/// Room categories: general, fancy, or None when a room is uncategorised.
+	/// </summary>
+	public enum RoomCategory
+	{
+		None,
+		GeneralCategory,
+		FancyCategory
+	}
+}
