@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GatewayMisc;
 using Solnelix.LevelGenerationTool;
+using Solnelix.LevelGenerationTool.RoomBuilding;
 
 public class FeasibilityCheck : MonoBehaviour
 {

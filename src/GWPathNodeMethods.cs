@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Solnelix.LevelGenerationTool;
 using GatewayMisc;
+using RoomBuilding = Solnelix.LevelGenerationTool.RoomBuilding;
 
 public sealed class GWPathNodeMethods
 {

@@ -10,6 +10,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 public class PlayerController : MonoBehaviour
 {

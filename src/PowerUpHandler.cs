@@ -8,6 +8,7 @@
  */
 using UnityEngine;
 using Solnelix.LevelGenerationTool;
+using LevelSettings = Solnelix.LevelGenerationTool.LevelSettings;
 
 public class PowerUpHandler : MonoBehaviour
 {

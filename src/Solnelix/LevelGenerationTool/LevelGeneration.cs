@@ -547,7 +547,7 @@ namespace Solnelix.LevelGenerationTool
 
                 // Only None-type cells in the Standard region above layer 5 get connection flags;
                 // all other cells keep the all-false array set in SetupLists.
-                if(tempNode.nodeType == RoomStructure.None && tempNode.primaryRegion == Regions.RoomCategory.Standard && y > 5)
+                if(tempNode.nodeType == RoomStructure.None && tempNode.primaryRegion == PrimaryRegionType.Standard && y > 5)
                 {
                     
                     // A face is left unconnected where a NoCullingAppendage sits on its boundary:

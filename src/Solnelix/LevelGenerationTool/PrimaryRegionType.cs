@@ -1,5 +1,5 @@
 /*
- * Region type whose only declared value is None, so all values compare equal.
+ * Region type: None, or Standard for the cells whose faces get connection flags.
  */
 namespace Solnelix.LevelGenerationTool
 {
@@ -8,6 +8,7 @@ namespace Solnelix.LevelGenerationTool
 	/// </summary>
 	public enum PrimaryRegionType
 	{
-		None
+		None,
+		Standard
 	}
 }

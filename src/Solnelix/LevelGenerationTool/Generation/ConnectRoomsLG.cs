@@ -325,7 +325,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 				}
 
 				if (tempBool && LevelGeneration.Instance.nodeData [ (int)_startNodePosition.x ] [ (int)_startNodePosition.y ]
-					[ (int)_startNodePosition.z ].nodeType != Solnelix.LevelGenerationTool.RoomBuilding.RoomStructure.Room) {
+					[ (int)_startNodePosition.z ].nodeType != Solnelix.LevelGenerationTool.RoomStructure.Room) {
 					return currentDoor;
 				}
 			}
@@ -392,7 +392,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 			if (CheckBoundariesLG.NodeWithinShipBounds (inShip)) {
 				// Coordinates are truncated to int for indexing, so node positions are expected to
 				// be whole numbers.
-				if (LevelGeneration.Instance.nodeData [ (int)inShip.x ] [ (int)inShip.y ] [ (int)inShip.z ].nodeType != Solnelix.LevelGenerationTool.RoomBuilding.RoomStructure.Room) {
+				if (LevelGeneration.Instance.nodeData [ (int)inShip.x ] [ (int)inShip.y ] [ (int)inShip.z ].nodeType != Solnelix.LevelGenerationTool.RoomStructure.Room) {
 					return true;
 				}
 			}

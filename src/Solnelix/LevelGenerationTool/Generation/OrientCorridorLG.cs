@@ -48,11 +48,11 @@ namespace Solnelix.LevelGenerationTool.Generation
 					//check positive x
 					testNode = new Vector3 (origRegionSpace.x + 1, origRegionSpace.y, origRegionSpace.z);
 					// A Vertical door at the +x neighbour's node counts when that neighbour is
-					// Not_Set. The continue skips the remaining checks, so each door adds at most
+					// a corridor. The continue skips the remaining checks, so each door adds at most
 					// one.
 					if (inRegionSpace == testNode && _corridor.roomDoorData [j].currentOrientation == Orientation.Vertical) {
 						if (CheckBoundariesLG.NodeWithinShipBounds (testNode)) {
-							if (LevelGeneration.Instance.nodeData [ (int)testNode.x ] [ (int)testNode.y ][ (int)testNode.z ].nodeType == RoomStructure.Not_Set) {
+							if (LevelGeneration.Instance.nodeData [ (int)testNode.x ] [ (int)testNode.y ][ (int)testNode.z ].nodeType == RoomStructure.Corridor) {
 								countNodes++;
 								continue;
 							}
@@ -65,7 +65,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 					// matches where DetermineSurroundingNodes looks for doors on negative sides.
 					if (inRegionSpace == origRegionSpace && _corridor.roomDoorData [j].currentOrientation == Orientation.Vertical) {
 						if (CheckBoundariesLG.NodeWithinShipBounds (testNode)) {
-							if (LevelGeneration.Instance.nodeData [ (int)testNode.x ] [ (int)testNode.y ][ (int)testNode.z ].nodeType == RoomStructure.Not_Set) {
+							if (LevelGeneration.Instance.nodeData [ (int)testNode.x ] [ (int)testNode.y ][ (int)testNode.z ].nodeType == RoomStructure.Corridor) {
 								countNodes++;
 								continue;
 							}
@@ -76,7 +76,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 					testNode = new Vector3 (origRegionSpace.x, origRegionSpace.y, origRegionSpace.z + 1);
 					if (inRegionSpace == testNode && _corridor.roomDoorData [j].currentOrientation == Orientation.Horizontal) {
 						if (CheckBoundariesLG.NodeWithinShipBounds (testNode)) {
-							if (LevelGeneration.Instance.nodeData [ (int)testNode.x ] [ (int)testNode.y ][ (int)testNode.z ].nodeType == RoomStructure.Not_Set) {
+							if (LevelGeneration.Instance.nodeData [ (int)testNode.x ] [ (int)testNode.y ][ (int)testNode.z ].nodeType == RoomStructure.Corridor) {
 								countNodes++;
 								continue;
 							}
@@ -87,7 +87,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 					testNode = new Vector3 (origRegionSpace.x, origRegionSpace.y, origRegionSpace.z - 1);
 					if (inRegionSpace == origRegionSpace && _corridor.roomDoorData [j].currentOrientation == Orientation.Horizontal) {
 						if (CheckBoundariesLG.NodeWithinShipBounds (testNode)) {
-							if (LevelGeneration.Instance.nodeData [ (int)testNode.x ] [ (int)testNode.y ][ (int)testNode.z ].nodeType == RoomStructure.Not_Set) {
+							if (LevelGeneration.Instance.nodeData [ (int)testNode.x ] [ (int)testNode.y ][ (int)testNode.z ].nodeType == RoomStructure.Corridor) {
 								countNodes++;
 								continue;
 							}
@@ -207,17 +207,17 @@ namespace Solnelix.LevelGenerationTool.Generation
 			    && CheckBoundariesLG.NodeWithinShipBounds (new Vector3 ((int)temp.x, (int)temp.y, (int)temp.z - 1))) {//check node within range
 				if (LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z + 1 ].occupied
 				    && LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z - 1 ].occupied) {//if node occupied by something
-					if (LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z + 1 ].nodeType == RoomStructure.Not_Set
-					    && LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z - 1 ].nodeType == RoomStructure.Not_Set) {
+					if (LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z + 1 ].nodeType == RoomStructure.Corridor
+					    && LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z - 1 ].nodeType == RoomStructure.Corridor) {
 						return true;//if node is hallway tile
 					}
 					// One side may be a room instead of a corridor when a Horizontal door links
 					// through it. At z+1 the door is looked up at the neighbour's node; at z-1 it
 					// is looked up at the tile's own node.
-					if (LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z - 1 ].nodeType == RoomStructure.Not_Set
+					if (LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z - 1 ].nodeType == RoomStructure.Corridor
 					    && RoomAppendageData.CheckAppendageList<DoorData> (new Vector3 (_corridorNode.x, _corridorNode.y, _corridorNode.z + 1), Orientation.Horizontal)) {
 						return true;
-					} else if (LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z + 1 ].nodeType == RoomStructure.Not_Set
+					} else if (LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z + 1 ].nodeType == RoomStructure.Corridor
 					           && RoomAppendageData.CheckAppendageList<DoorData> (_corridorNode, Orientation.Horizontal)) {
 						return true;
 					} else {//there is a door connection room for up and down
@@ -245,15 +245,15 @@ namespace Solnelix.LevelGenerationTool.Generation
 			    && CheckBoundariesLG.NodeWithinShipBounds (new Vector3 ((int)temp.x - 1, (int)temp.y, (int)temp.z))) {//check node within range
 				if (LevelGeneration.Instance.nodeData [ (int)temp.x + 1 ] [ (int)temp.y ][ (int)temp.z ].occupied
 				    && LevelGeneration.Instance.nodeData [ (int)temp.x - 1 ] [ (int)temp.y ][ (int)temp.z ].occupied) {//if node occupied by something
-					if (LevelGeneration.Instance.nodeData [ (int)temp.x + 1 ] [ (int)temp.y ][ (int)temp.z ].nodeType == RoomStructure.Not_Set
-					    && LevelGeneration.Instance.nodeData [ (int)temp.x - 1 ] [ (int)temp.y ][ (int)temp.z ].nodeType == RoomStructure.Not_Set) {
+					if (LevelGeneration.Instance.nodeData [ (int)temp.x + 1 ] [ (int)temp.y ][ (int)temp.z ].nodeType == RoomStructure.Corridor
+					    && LevelGeneration.Instance.nodeData [ (int)temp.x - 1 ] [ (int)temp.y ][ (int)temp.z ].nodeType == RoomStructure.Corridor) {
 						return true;//if node is hallway tile
 					}
 
-					if (LevelGeneration.Instance.nodeData [ (int)temp.x - 1 ] [ (int)temp.y ][ (int)temp.z ].nodeType == RoomStructure.Not_Set
+					if (LevelGeneration.Instance.nodeData [ (int)temp.x - 1 ] [ (int)temp.y ][ (int)temp.z ].nodeType == RoomStructure.Corridor
 					    && RoomAppendageData.CheckAppendageList<DoorData> (new Vector3 (_corridorNode.x + 1, _corridorNode.y, _corridorNode.z), Orientation.Vertical)) {
 						return true;
-					} else if (LevelGeneration.Instance.nodeData [ (int)temp.x + 1 ] [ (int)temp.y ][ (int)temp.z ].nodeType == RoomStructure.Not_Set
+					} else if (LevelGeneration.Instance.nodeData [ (int)temp.x + 1 ] [ (int)temp.y ][ (int)temp.z ].nodeType == RoomStructure.Corridor
 					           && RoomAppendageData.CheckAppendageList<DoorData> (_corridorNode, Orientation.Vertical)) {
 						return true;
 					} else {//there is a door connection room for up and down

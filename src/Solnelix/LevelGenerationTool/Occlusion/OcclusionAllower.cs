@@ -1,7 +1,6 @@
 /*
  * A component with no fields or methods, usable only as a marker.
  */
-using Solnelix.LevelGenerationTool.LevelRendering;
 using UnityEngine;
 
 namespace Solnelix.LevelGenerationTool.Occlusion

@@ -6,7 +6,6 @@
  * the shared VisibilityData objects and is meaningful only for the current searchID.
  */
 using System.Collections.Generic;
-using Solnelix.LevelGenerationTool.LevelRendering;
 using UnityEngine;
 
 namespace Solnelix.LevelGenerationTool.Occlusion

@@ -58,7 +58,7 @@ namespace Solnelix.LevelGenerationTool.Regions
         /// Per-axis factor that ConvertPointToRegionNode multiplies ship-local positions by; being
         /// static, it is shared by every manager.
         /// </summary>
-        static Vector3 oneOverCuboidDim;
+        static Vector3 oneOverCuboidDim = new Vector3(1f / LevelSettings.Settings.CuboidDim.x, 1f / LevelSettings.Settings.CuboidDim.y, 1f / LevelSettings.Settings.CuboidDim.z);
 
         #region Editor Gen and Setup
         /// <summary>

@@ -1,12 +1,13 @@
 namespace Solnelix.LevelGenerationTool.RoomBuilding
 {
 	/// <summary>
-	/// Room categories: general, fancy, or None when a room is uncategorised.
+	/// Room categories: general, fancy, Shaft for the stairwell shafts, or None when a room is uncategorised.
 	/// </summary>
 	public enum RoomCategory
 	{
 		None,
 		GeneralCategory,
-		FancyCategory
+		FancyCategory,
+		Shaft
 	}
 }
