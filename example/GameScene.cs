@@ -33,6 +33,7 @@ namespace Example
             Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>();
             Make("noFrictionMaterial").AddComponent<noFrictionMaterial>().noFrictionMat = new PhysicMaterial();
             Make("FeasibilityCheck").AddComponent<FeasibilityCheck>().enabled = false;
+            AddGameExtras();
         }
     }
 }

@@ -29,6 +29,7 @@ namespace Example
             for (int i = 0; i < menu.slides.Length; i++) menu.slides[i] = new Texture2D(1, 1) { name = "Slide" + (i + 1) };
             menu.slideTransitionTime = 3f;
             Make("Settings").AddComponent<volumeSettings.VolumeSettings>();
+            AddMenuExtras();
         }
 
         static Menu.Button MenuButton(string text, float moveY)
