@@ -1,6 +1,8 @@
-// Scene 1, the game level: the level generator and what it looks up, its region grid and its prefabs.
+// Scene 1, the game level: the level generator and what it looks up, its painted region grid and its prefabs.
+// Room models are blank placeholders: a floor slab per storey, named so that Room.SpawnRoomModel gives it a collider.
 using System.Collections.Generic;
 using Solnelix.LevelGenerationTool;
+using Solnelix.LevelGenerationTool.LevelSettings;
 using Solnelix.LevelGenerationTool.Regions;
 using Solnelix.LevelGenerationTool.RoomBuilding;
 using UnityEngine;
@@ -19,21 +21,149 @@ namespace Example
             gen.corridorParent = Make("CorridorParent", levelGenObj.transform);
             gen.jointParent = Make("JointParent", levelGenObj.transform);
             gen.doorParent = Make("DoorParent", levelGenObj.transform);
-            gen.categoryData = new List<RoomCategoryData>();
-            RoomCategoryData.InitCategoryData(gen.categoryData);
-            Set(gen, "regionSkipIDsList", ScriptableObject.CreateInstance<RegionSkipIDsList>());
-            gen.roomPrefabs = new List<Room>();
-            gen.stairPrefabs = new List<Room>();
-            gen.corridorPrefabs = new List<Room>();
-            gen.jointPrefabs = new List<DoorJoint>();
-            gen.doorPrefabs = new List<DoorSpawnInfo>();
+            RoomCategoryData.InitCategoryData(ref gen.categoryData);
+            foreach (RoomCategoryData data in gen.categoryData) data.maxAmount = data.minAmount = 100;
+            var skip = ScriptableObject.CreateInstance<RegionSkipIDsList>();
+            Set(gen, "regionSkipIDsList", skip);
+
+            RegionManager regions = Make("RegionManager").AddComponent<RegionManager>();
+            PaintRegions(regions, out int stairs, out int corridors, out int rooms);
+            skip.regionSkipIds.Add(stairs);
+
+            gen.roomPrefabs = new List<Room>
+            {
+                RoomPrefab("StartRoom", rooms, new Vector3(1, 1, 1), 0, 1, Door(0, 0, Orientation.Horizontal)),
+                RoomPrefab("EndRoom", rooms, new Vector3(1, 1, 1), 1, 1, Door(0, 0, Orientation.Horizontal)),
+                RoomPrefab("SpecialRoom", rooms, new Vector3(1, 1, 1), 2, 3, Door(0, 0, Orientation.Horizontal)),
+                RoomPrefab("GeneralRoom", rooms, new Vector3(2, 1, 2), 3, 6, Door(0, 0, Orientation.Horizontal), Door(2, 1, Orientation.Vertical)),
+            };
+            gen.stairPrefabs = new List<Room>
+            {
+                Shaft("ShaftBottom", stairs, StairStructure.Bottom, true),
+                Shaft("ShaftMiddle", stairs, StairStructure.Middle, true),
+                Shaft("ShaftNoExitMiddle", stairs, StairStructure.NoExitMiddle, false),
+                Shaft("ShaftTop", stairs, StairStructure.Top, true),
+            };
+            gen.corridorPrefabs = new List<Room>
+            {
+                Corridor("CorridorEnd", corridors, ConnectorType.End, Door(0, 0, Orientation.Horizontal)),
+                Corridor("CorridorStraight", corridors, ConnectorType.Straight, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal)),
+                Corridor("CorridorCorner", corridors, ConnectorType.Corner, Door(0, 0, Orientation.Horizontal), Door(1, 0, Orientation.Vertical)),
+                Corridor("CorridorTJunction", corridors, ConnectorType.TJunction, Door(0, 0, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
+                Corridor("CorridorFourWay", corridors, ConnectorType.FourWay, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
+            };
+            gen.jointPrefabs = new List<DoorJoint> { Engine.Asset(Make("DoorJoint")).AddComponent<DoorJoint>() };
+            gen.doorPrefabs = new List<DoorSpawnInfo> { Engine.Asset(Make("Door")).AddComponent<DoorSpawnInfo>() };
             gen.postProcessingPrefabs = new List<GameObject>();
 
-            Make("RegionManager").AddComponent<RegionManager>();
             Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>();
             Make("noFrictionMaterial").AddComponent<noFrictionMaterial>().noFrictionMat = new PhysicMaterial();
             Make("FeasibilityCheck").AddComponent<FeasibilityCheck>().enabled = false;
             AddGameExtras();
+        }
+
+        /// <summary>
+        /// The ship's grid painted as the region painter would: ten two-storey stair columns along the middle row,
+        /// a corridor band around them, and rooms on both sides, on the two lowest floors.
+        /// </summary>
+        static void PaintRegions(RegionManager manager, out int stairs, out int corridors, out int rooms)
+        {
+            manager.regions = new List<RegionEntry>();
+            manager.InitialiseRegionData();
+            foreach (string name in new[] { "Stairs", "Corridors", "Rooms" })
+            {
+                manager.AddRegion();
+                manager.regions[manager.regions.Count - 1].regionName = name;
+            }
+            manager.InitialiseRegionData();
+            stairs = manager.regions[1].regionID;
+            corridors = manager.regions[2].regionID;
+            rooms = manager.regions[3].regionID;
+            Set(manager, "stairsRegionID", stairs);
+            for (int x = 0; x < Settings.ShipCubesCount.x; x++)
+                for (int y = 0; y < 2; y++)
+                    for (int z = 0; z < Settings.ShipCubesCount.z; z++)
+                    {
+                        int index = z == 4 && x % 5 == 2 ? 1 : z >= 3 && z <= 5 ? 2 : 3;
+                        var node = new Vector3(x, y, z);
+                        manager.regionData[x].regionDataY[y].regionDataZ[z].regionID[index] = manager.regions[index].regionID;
+                        manager.regions[0].associatedNodes.Remove(node);
+                        manager.regions[index].associatedNodes.Add(node);
+                    }
+        }
+
+        static DoorData Door(int x, int z, Orientation orientation, int floor = 0)
+        {
+            return new DoorData { x = x, z = z, floor = floor, initialOrientation = orientation, currentOrientation = orientation };
+        }
+
+        /// <summary>A room prefab: its grid, type and counts as the Inspector held them, and a blank model.</summary>
+        static Room Piece(string name, int region, Vector3 grid, RoomStructure type, DoorData[] doors, GameObject model = null)
+        {
+            var room = Make(name).AddComponent<Room>();
+            Set(room, "gridSize", grid);
+            Set(room, "roomType", type);
+            room.regionsCustomIDs = new List<int> { region };
+            room.roomDoorData = new List<DoorData>(doors);
+            room.roomModels = new List<ModelData> { new ModelData { model = model ?? Model(name + "Model", grid), spawnChance = 1 } };
+            Engine.Asset(room.gameObject);
+            return room;
+        }
+
+        static Room RoomPrefab(string name, int region, Vector3 grid, int priority, int count, params DoorData[] doors)
+        {
+            GameObject model = null;
+            if (name == "EndRoom")
+            {
+                // The end room's corridor and door, which the room power-up moves to the Highlight layer.
+                model = Make("Corridor1_End");
+                Slab("Floor", Make("Corridor1", model.transform).transform, grid);
+                Make("door1", model.transform, new Vector3(5, 0, 0));
+                Engine.Asset(model);
+            }
+            Room room = Piece(name, region, grid, RoomStructure.Room, doors, model);
+            Set(room, "roomPriority", priority);
+            Set(room, "roomAmountMin", count);
+            Set(room, "roomAmountMax", count);
+            Set(room, "category", RoomCategory.GeneralCategory);
+            Set(room, "canHaveLever", true);
+            return room;
+        }
+
+        static Room Shaft(string name, int region, StairStructure part, bool door)
+        {
+            Room room = Piece(name, region, Vector3.one, RoomStructure.Room, door ? new[] { Door(0, 0, Orientation.Horizontal) } : new DoorData[0]);
+            Set(room, "stairsType", part);
+            Set(room, "category", RoomCategory.Shaft);
+            room.roomTags = new List<string> { RoomTags.Stairs.ToString() };
+            return room;
+        }
+
+        static Room Corridor(string name, int region, ConnectorType shape, params DoorData[] doors)
+        {
+            Room room = Piece(name, region, Vector3.one, RoomStructure.Corridor, doors);
+            Set(room, "roomConnectionsType", shape);
+            Set(room, "canHaveLever", true);
+            return room;
+        }
+
+        /// <summary>A blank model: one floor slab per storey of the grid.</summary>
+        static GameObject Model(string name, Vector3 grid)
+        {
+            GameObject model = Make(name);
+            Slab("Floor", model.transform, grid);
+            return Engine.Asset(model);
+        }
+
+        static void Slab(string name, Transform parent, Vector3 grid)
+        {
+            Vector3 size = Vector3.Scale(grid, Settings.CuboidDim);
+            for (int y = 0; y < grid.y; y++)
+            {
+                GameObject slab = Make(name + (y > 0 ? y.ToString() : "") + "_COLLISION", parent, new Vector3(size.x / 2, y * Settings.CuboidDim.y + 0.25f, size.z / 2));
+                slab.AddComponent<MeshFilter>().sharedMesh = Mesh.Box(new Vector3(size.x, 0.5f, size.z));
+                slab.AddComponent<MeshRenderer>();
+            }
         }
     }
 }

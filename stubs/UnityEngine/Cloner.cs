@@ -80,7 +80,7 @@ namespace UnityEngine
         {
             for (Type t = type; t != null && t != typeof(Object) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (t.Namespace != "UnityEngine" || t.IsValueType) if (IsSerialized(f)) yield return f;
+                    if (IsSerialized(f)) yield return f;
         }
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth)

@@ -31,6 +31,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Pending> invokes = new List<Pending>();
         static readonly List<Component> toStart = new List<Component>();
+        static readonly List<GameObject> assets = new List<GameObject>();
         static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
         internal static bool building;
         static int pendingLoad = -1;
@@ -65,10 +66,11 @@ namespace UnityEngine
             var before = new HashSet<GameObject>(roots);
             loadedLevel = index;
             building = true;
+            assets.Clear();
             try { scenes[index].Value(); }
             finally { building = false; }
             var added = roots.Where(r => !before.Contains(r)).ToList();
-            foreach (var c in added.SelectMany(r => r.transform.SelfAndDescendants()).SelectMany(t => t.gameObject.components).ToList())
+            foreach (var c in added.Concat(assets).SelectMany(r => r.transform.SelfAndDescendants()).SelectMany(t => t.gameObject.components).ToList())
                 Cloner.FillNullLists(c);
             WakeTree(added);
         }
@@ -79,6 +81,7 @@ namespace UnityEngine
             go.transform.parent = null;
             go.isAsset = true;
             roots.Remove(go);
+            assets.Add(go);
             return go;
         }
 

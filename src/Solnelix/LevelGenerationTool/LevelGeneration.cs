@@ -430,6 +430,8 @@ namespace Solnelix.LevelGenerationTool
             SeparateObjectsManager.Instance.InitialiseLists();
 
             PathfindingLG.initNodeY = false;
+            PathfindingLG.nodeYAccess = new bool[(int) LevelSettings.Settings.ShipCubesCount.x,
+                (int) LevelSettings.Settings.ShipCubesCount.y, (int) LevelSettings.Settings.ShipCubesCount.z];
         }
         
         /// <summary>
@@ -768,14 +770,15 @@ namespace Solnelix.LevelGenerationTool
                                                 if (currentRoom != null)
                                                 {
                                                     // If the room was flagged to stop spawning during
-                                                    // positioning, the new instance is deleted, though
-                                                    // the counters below still increase.
+                                                    // positioning, the new instance is deleted and not saved.
                                                     if (levelRooms[j].ceaseSpawning) DeleteRoom(currentRoom);
-                                                    
-                                                    Room.HandleAppendageData(currentRoom);
+                                                    else
+                                                    {
+                                                        Room.HandleAppendageData(currentRoom);
 
-                                                    levelRooms[j].RoomCount++;
-                                                    categoryData[(int) levelRooms[j].Category].currentAmount++;
+                                                        levelRooms[j].RoomCount++;
+                                                        categoryData[(int) levelRooms[j].Category].currentAmount++;
+                                                    }
                                                 }
                                                 else
                                                 {

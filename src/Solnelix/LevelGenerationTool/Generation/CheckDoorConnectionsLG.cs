@@ -372,6 +372,7 @@ namespace Solnelix.LevelGenerationTool.Generation
                     door.joiningRoom = _room;
                     door.regionNode = _room.roomDoorData[i].regionNode;
                     door.rotationQuadrant = _room.roomDoorData[i].rotationQuadrant;
+                    door.finalRotationQuadrant = (door.rotationQuadrant + _room.rotationQuadrant) % 4;
                     door.initialOrientation = _room.roomDoorData[i].initialOrientation;
                     door.currentOrientation = _room.roomDoorData[i].currentOrientation;
 

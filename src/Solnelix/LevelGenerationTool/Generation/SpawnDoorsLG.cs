@@ -36,7 +36,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 					case 3: rayDir = new Vector3( 1.0f, 0.0f, 0.0f ); break;
 					}
 
-					int doorChoice = DetermineDoorRegionID( doorsList, connectionsList[ i ].regionNode, rayDir );
+					int doorChoice = DetermineDoorRegionID( doorsList, connectionsList[ i ].regionNode, connectionsList[ i ].regionNode + rayDir );
 
 					// doorChoice falls back to 0, so doorsList must hold at least one prefab.
 					usedDoors.Add( Instantiate( doorsList[ doorChoice ],

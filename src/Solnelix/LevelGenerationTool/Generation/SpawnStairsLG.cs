@@ -238,7 +238,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 							success = false;
 							while( !success ) {
 								
-								if( possibleMiddles.Count == 0 && noExitMiddles.Count == 0) {
+								if( possibleMiddles.Count == 0 && possibleNoExitMiddles.Count == 0) {
 									break;
 								}
 															
@@ -249,12 +249,14 @@ namespace Solnelix.LevelGenerationTool.Generation
 
 								if( UnityEngine.Random.Range( 0, 100 ) <= 50 || possibleNoExitMiddles.Count == 0 ) {
 									choice = UnityEngine.Random.Range( 0, possibleMiddles.Count );
-									rooms.Add( Instantiate( possibleMiddles[ choice ] ) as Room );
+									toSpawn = possibleMiddles[ choice ];
+									rooms.Add( Instantiate( toSpawn ) as Room );
 								}
 
 								else {
 									choice = UnityEngine.Random.Range( 0, possibleNoExitMiddles.Count );
-									rooms.Add( Instantiate( possibleNoExitMiddles[ choice ] ) as Room );
+									toSpawn = possibleNoExitMiddles[ choice ];
+									rooms.Add( Instantiate( toSpawn ) as Room );
 								}
 								
 								spawned = rooms[ rooms.Count - 1 ];
@@ -299,7 +301,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 									bool buildingAbove = false;
 
 									for(int x = 0; x < middles.Count; x++){
-										if(middles[x] == possibleMiddles[choice]){
+										if(middles[x] == toSpawn){
 											buildingAbove = true;
 											break;
 										}
@@ -312,9 +314,9 @@ namespace Solnelix.LevelGenerationTool.Generation
 								}
 								// removes unsucessful attempts of stair placement and retries
 								else {
-									// The index just tried is removed from possibleMiddles before
-									// retrying.
-									possibleMiddles.RemoveAt( choice );
+									// The prefab just tried is removed from its list before retrying.
+									possibleMiddles.Remove( toSpawn );
+									possibleNoExitMiddles.Remove( toSpawn );
 								}
 							}
 						}

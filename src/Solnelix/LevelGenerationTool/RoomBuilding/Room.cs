@@ -87,6 +87,11 @@ namespace Solnelix.LevelGenerationTool.RoomBuilding
 					_localAppendageData.initialOrientation = _room.roomExternalEdgeData[i].initialOrientation;
 					_localAppendageData.currentOrientation = _room.roomExternalEdgeData[i].currentOrientation;
 					_localAppendageData.finalRotationQuadrant = _room.roomExternalEdgeData[i].finalRotationQuadrant;
+
+					if (Generation.CheckBoundariesLG.NodeWithinShipBounds(_localAppendageData.regionNode))
+					{
+						LevelGeneration.Instance.nodeData[(int)_localAppendageData.regionNode.x][(int)_localAppendageData.regionNode.y][(int)_localAppendageData.regionNode.z].appendageData.Add(_localAppendageData);
+					}
 				}
 			}
 		}

@@ -19,7 +19,7 @@ namespace Solnelix.LevelGenerationTool.RoomBuilding
         public int currentAmount;
         public int chosenAmount;
 
-        public static void InitCategoryData(List<RoomCategoryData> _dataList)
+        public static void InitCategoryData(ref List<RoomCategoryData> _dataList)
         {            
             if (_dataList == null)
             {
