@@ -55,6 +55,7 @@ namespace Example
             gen.jointPrefabs = new List<DoorJoint> { Engine.Asset(Make("DoorJoint")).AddComponent<DoorJoint>() };
             gen.doorPrefabs = new List<DoorSpawnInfo> { Engine.Asset(Make("Door")).AddComponent<DoorSpawnInfo>() };
             gen.postProcessingPrefabs = new List<GameObject>();
+            AddPostProcessing(gen);
 
             Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>();
             Make("noFrictionMaterial").AddComponent<noFrictionMaterial>().noFrictionMat = new PhysicMaterial();
@@ -127,6 +128,7 @@ namespace Example
             Set(room, "roomAmountMax", count);
             Set(room, "category", RoomCategory.GeneralCategory);
             Set(room, "canHaveLever", true);
+            FurnishRoom(room);
             return room;
         }
 
