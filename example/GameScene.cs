@@ -60,6 +60,7 @@ namespace Example
             Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>();
             Make("noFrictionMaterial").AddComponent<noFrictionMaterial>().noFrictionMat = new PhysicMaterial();
             Make("FeasibilityCheck").AddComponent<FeasibilityCheck>().enabled = false;
+            AddAudio();
             AddGameExtras();
         }
 

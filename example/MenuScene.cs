@@ -32,6 +32,21 @@ namespace Example
             AddMenuExtras();
         }
 
+        /// <summary>The game scene's music (looping, started by MusicScript) and sound effects (SFXScript sets their volume).</summary>
+        static void AddAudio()
+        {
+            var music = Make("Music");
+            var source = music.AddComponent<AudioSource>();
+            source.loop = true;
+            source.playOnAwake = false;
+            source.clip = new AudioClip();
+            music.AddComponent<MusicScript>();
+            var sfx = Make("SFX");
+            sfx.AddComponent<AudioSource>();
+            sfx.AddComponent<AudioSource>();
+            sfx.AddComponent<SFXScript>();
+        }
+
         static Menu.Button MenuButton(string text, float moveY)
         {
             return new Menu.Button { width = 200, height = 40, moveY = moveY, textString = text };

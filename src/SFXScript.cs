@@ -1,6 +1,6 @@
 /*
- * Every frame, sets each AudioSource on this object to the sfxVolume of the Settings object's
- * VolumeSettings.
+ * Every frame, while an object named Settings exists, sets each AudioSource on this object to
+ * the sfxVolume of its VolumeSettings.
  */
 using UnityEngine;
 
@@ -12,6 +12,7 @@ public class SFXScript : MonoBehaviour {
 	
 	void Update ()
     {
+        if (GameObject.Find("Settings") == null) return;
         audioSources = gameObject.GetComponents<AudioSource>();
         for(int i = 0; i < audioSources.Length; i++)
         {

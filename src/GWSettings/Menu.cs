@@ -160,6 +160,8 @@ namespace GWSettings
             if (!Input.GetKeyDown(KeyCode.Escape))//Making sure it only happens once
                 backOnce = false;
 
+            // A button not drawn in this pass was not clicked, so Update acts on each click once.
+            playButton.isClicked = settingsButton.isClicked = creditsButton.isClicked = quitButton.isClicked = videoButton.isClicked = audioButton.isClicked = resButton.isClicked = false;
             switch (menuState)//An extremely simple state machine for the menu
             {
                 case (state.Menu)://The main menu

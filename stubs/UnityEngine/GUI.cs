@@ -61,10 +61,13 @@ namespace UnityEngine
             Add("Toggle", position, text, value);
             return value;
         }
+        /// <summary>Width of the slider's thumb: a click centres it, so a click within half of it from an end gives that end.</summary>
+        const float SliderThumb = 10f;
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
         {
             Vector2? at = click;
-            if (Clicked(position)) value = leftValue + (rightValue - leftValue) * Mathf.Clamp01((at.Value.x - position.x) / position.width);
+            if (Clicked(position))
+                value = leftValue + (rightValue - leftValue) * Mathf.Clamp01((at.Value.x - position.x - SliderThumb / 2) / (position.width - SliderThumb));
             Add("Slider", position, leftValue + ".." + rightValue, value);
             return value;
         }
