@@ -1,5 +1,5 @@
 /*
- * Finds exit objects by name at start. Each frame it logs where "ExitRoom(0)" appears on the main
+ * Finds exit objects by name at start. Each frame it logs where "EndRoom (0)" appears on the main
  * camera's screen.
  */
 using UnityEngine;
@@ -13,7 +13,7 @@ public class Waypoint : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        exitObj = GameObject.Find("ExitRoom(0)");
+        exitObj = GameObject.Find("EndRoom (0)");
         exitWaypoint = GameObject.Find("ExitWaypoint");
     }
 

@@ -34,7 +34,9 @@ namespace UnityEngine
         {
             float aspect = pixelWidth / pixelHeight;
             var local = new Vector3((position.x / pixelWidth * 2 - 1) * tanHalf * aspect, (position.y / pixelHeight * 2 - 1) * tanHalf, 1);
-            return new Ray(transform.position, transform.TransformDirection(local));
+            // The ray starts on the near plane, as the engine's does.
+            Vector3 direction = transform.TransformDirection(local);
+            return new Ray(transform.position + direction * nearClipPlane, direction);
         }
 
         // Each enabled camera's scripts hear OnPreCull before it would draw and OnPostRender after.

@@ -16,14 +16,14 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> queuedDown = new HashSet<KeyCode>(), queuedUp = new HashSet<KeyCode>();
+        static readonly List<KeyValuePair<KeyCode, bool>> queued = new List<KeyValuePair<KeyCode, bool>>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition { get; private set; }
 
-        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); queuedDown.Clear(); queuedUp.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
+        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); queued.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
 
-        /// <summary>Host: the key goes down (or up) at the start of the next frame.</summary>
-        public static void QueueKey(KeyCode key, bool pressed) { (pressed ? queuedDown : queuedUp).Add(key); }
+        /// <summary>Host: the key goes down (or up) at the start of the next frame, in the order queued.</summary>
+        public static void QueueKey(KeyCode key, bool pressed) { queued.Add(new KeyValuePair<KeyCode, bool>(key, pressed)); }
         /// <summary>Host: an axis keeps this value until it is set again.</summary>
         public static void SetAxis(string name, float value) { axes[name] = value; }
         /// <summary>Host: the mouse moves to a screen point (origin bottom left).</summary>
@@ -32,9 +32,8 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             down.Clear(); up.Clear();
-            foreach (KeyCode k in queuedDown) if (held.Add(k)) down.Add(k);
-            foreach (KeyCode k in queuedUp) if (held.Remove(k)) up.Add(k);
-            queuedDown.Clear(); queuedUp.Clear();
+            foreach (var k in queued) if (k.Value ? held.Add(k.Key) : held.Remove(k.Key)) (k.Value ? down : up).Add(k.Key);
+            queued.Clear();
         }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
