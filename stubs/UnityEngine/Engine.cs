@@ -45,6 +45,7 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene and timer: a fresh start of the engine.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in roots.ToList()) go.DestroyNow();
             roots.Clear(); destroyQueue.Clear(); coroutines.Clear(); invokes.Clear(); toStart.Clear(); scenes.Clear();
             pendingLoad = -1; loadedLevel = -1; quit = false; fixedTime = 0; building = false;
             Time.Reset(); Input.Reset(); Physics.gravity = new Vector3(0, -9.81f, 0);
