@@ -74,6 +74,7 @@ namespace Solnelix.LevelGenerationTool.Lighting
             }
 
             perlinXValue = Random.Range(0.1f, 65535f);
+            currentLightType = lightType;
 
             UpdateLight();
 
@@ -96,6 +97,7 @@ namespace Solnelix.LevelGenerationTool.Lighting
         void OnGenerationComplete()
         {
             lightCuller = GetComponent<Light>().GetComponent<LightCull2>();
+            isPowered = true;
 
             UpdateLight();
             genComplete = true;

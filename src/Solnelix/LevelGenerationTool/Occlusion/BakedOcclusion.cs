@@ -173,8 +173,8 @@ namespace Solnelix.LevelGenerationTool.Occlusion
             
             Bounds bound = _culler.rend.bounds;
             bound.size += _culler.extraBounds;
-            Vector3 closest = MathHelper.RoundToNearest(_culler.Bound.center - bound.extents, resolution);
-            Vector3 farthest = MathHelper.RoundToNearest(_culler.Bound.center + bound.extents, resolution);
+            Vector3 closest = MathHelper.RoundToNearest(bound.center - bound.extents, resolution);
+            Vector3 farthest = MathHelper.RoundToNearest(bound.center + bound.extents, resolution);
 
             Vector3 key = Vector3.zero;
             for (key.x = closest.x; key.x <= farthest.x; key.x += resolution.x * .5f)
