@@ -46,11 +46,11 @@ namespace Example
             };
             gen.corridorPrefabs = new List<Room>
             {
-                Corridor("CorridorEnd", corridors, ConnectorType.End, Door(0, 0, Orientation.Horizontal)),
-                Corridor("CorridorStraight", corridors, ConnectorType.Straight, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal)),
-                Corridor("CorridorCorner", corridors, ConnectorType.Corner, Door(0, 0, Orientation.Horizontal), Door(1, 0, Orientation.Vertical)),
-                Corridor("CorridorTJunction", corridors, ConnectorType.TJunction, Door(0, 0, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
-                Corridor("CorridorFourWay", corridors, ConnectorType.FourWay, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
+                Corridor("CorridorEnd", corridors, rooms, ConnectorType.End, Door(0, 0, Orientation.Horizontal)),
+                Corridor("CorridorStraight", corridors, rooms, ConnectorType.Straight, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal)),
+                Corridor("CorridorCorner", corridors, rooms, ConnectorType.Corner, Door(0, 0, Orientation.Horizontal), Door(0, 0, Orientation.Vertical)),
+                Corridor("CorridorTJunction", corridors, rooms, ConnectorType.TJunction, Door(0, 0, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
+                Corridor("CorridorFourWay", corridors, rooms, ConnectorType.FourWay, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
             };
             gen.jointPrefabs = new List<DoorJoint> { Engine.Asset(Make("DoorJoint")).AddComponent<DoorJoint>() };
             gen.doorPrefabs = new List<DoorSpawnInfo> { Engine.Asset(Make("Door")).AddComponent<DoorSpawnInfo>() };
@@ -59,7 +59,11 @@ namespace Example
 
             Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>();
             Make("noFrictionMaterial").AddComponent<noFrictionMaterial>().noFrictionMat = new PhysicMaterial();
-            Make("FeasibilityCheck").AddComponent<FeasibilityCheck>().enabled = false;
+            var feasibility = Make("FeasibilityCheck").AddComponent<FeasibilityCheck>();
+            feasibility.enabled = false;
+            feasibility.doPathfinding = true;
+            feasibility.leverPrefab = Lever();
+            Make("PathCubeParent");
             AddGameExtras();
         }
 
@@ -141,12 +145,25 @@ namespace Example
             return room;
         }
 
-        static Room Corridor(string name, int region, ConnectorType shape, params DoorData[] doors)
+        // Corridors run through the corridor band and between the rooms, so their pieces may stand in either region.
+        static Room Corridor(string name, int region, int rooms, ConnectorType shape, params DoorData[] doors)
         {
             Room room = Piece(name, region, Vector3.one, RoomStructure.Corridor, doors);
+            room.regionsCustomIDs.Add(rooms);
             Set(room, "roomConnectionsType", shape);
             Set(room, "canHaveLever", true);
             return room;
+        }
+
+        /// <summary>The lever prefab: a trigger the player stands in to switch gravity, with its animator.</summary>
+        static GameObject Lever()
+        {
+            GameObject lever = Make("Lever");
+            lever.tag = "Lever";
+            lever.AddComponent<Switcher>();
+            lever.AddComponent<BoxCollider>().isTrigger = true;
+            lever.AddComponent<Animator>();
+            return Engine.Asset(lever);
         }
 
         /// <summary>A blank model: one floor slab per storey of the grid.</summary>

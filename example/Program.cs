@@ -53,16 +53,17 @@ namespace Example
         static void Dump(string name)
         {
             var tops = name == null ? Engine.SceneObjects().Where(g => g.transform.parent == null && g.activeSelf)
-                : Engine.SceneObjects().Where(g => g.name == name && g.activeInHierarchy).Take(1);
-            if (name != null && !tops.Any()) Console.WriteLine("No active object named " + name);
+                : Engine.SceneObjects().Where(g => g.name == name).OrderBy(g => !g.activeInHierarchy).Take(1);
+            if (name != null && !tops.Any()) Console.WriteLine("No object named " + name);
             foreach (GameObject top in tops.ToList()) Dump(top.transform, 0);
         }
 
         static void Dump(Transform t, int depth)
         {
             var parts = t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
-            Console.WriteLine(new string(' ', depth * 2) + t.name + " " + t.position + " [" + string.Join(", ", parts) + "]");
-            foreach (Transform child in t) if (child.gameObject.activeSelf) Dump(child, depth + 1);
+            Console.WriteLine(new string(' ', depth * 2) + t.name + " " + t.position + " [" + string.Join(", ", parts) + "]"
+                + (t.gameObject.activeSelf ? "" : " (inactive)"));
+            foreach (Transform child in t) Dump(child, depth + 1);
         }
     }
 }

@@ -249,10 +249,11 @@ public class FeasibilityCheck : MonoBehaviour
         foreach(GameObject go in remainingObjects)
         {
             Room _roomTemp = go.GetComponent<Room>();
+            int entries = levelVectors.Count;
 
-            // A lever-capable room adds an entry only when HasLever is set and a child tagged
-            // Lever exists; the entry holds that lever's Switcher orientations, or a Null pair
-            // without a Switcher.
+            // A lever-capable room with HasLever set and a child tagged Lever adds that lever's
+            // Switcher orientations, or a Null pair without a Switcher; without a lever it adds a
+            // Null pair, so each room has the entry at its own index.
             if (_roomTemp.CanHaveLever)
             {
                 if (_roomTemp.HasLever)
@@ -282,7 +283,9 @@ public class FeasibilityCheck : MonoBehaviour
                         }
                     }
                 }
-                 
+
+                if (levelVectors.Count == entries)
+                    levelVectors.Add(new OrientVector(Orient.Null, Orient.Null));
             }
             else
             {
