@@ -64,6 +64,7 @@ namespace Example
             feasibility.doPathfinding = true;
             feasibility.leverPrefab = Lever();
             Make("PathCubeParent");
+            AddAudio();
             AddGameExtras();
         }
 
