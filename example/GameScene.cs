@@ -65,6 +65,7 @@ namespace Example
             feasibility.leverPrefab = Lever();
             Make("PathCubeParent");
             AddAudio();
+            AddPlayerScene();
             AddGameExtras();
         }
 
@@ -134,6 +135,7 @@ namespace Example
             Set(room, "category", RoomCategory.GeneralCategory);
             Set(room, "canHaveLever", true);
             FurnishRoom(room);
+            PlayerRooms(room);
             return room;
         }
 

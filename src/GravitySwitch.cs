@@ -33,8 +33,8 @@ public class GravitySwitch : MonoBehaviour {
 
 	private AudioSource switchSound;
 
-	// Use this for initialization
-	void Start () {
+	// Runs before any Start, so the sound is there when PlayerController.Start reorients.
+	void Awake () {
 		// Uses the second AudioSource on this object, so at least two must be attached.
 		switchSound = GetComponents<AudioSource>()[1];
 	}
