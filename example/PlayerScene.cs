@@ -49,7 +49,7 @@ namespace Example
         }
 
         /// <summary>The player prefab: a first-person rigidbody with its gravity switch, power-ups, sounds and camera.</summary>
-        static GameObject Player()
+        public static GameObject Player()
         {
             GameObject player = Make("Player");
             player.tag = "Player";

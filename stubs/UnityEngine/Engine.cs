@@ -48,6 +48,7 @@ namespace UnityEngine
             roots.Clear(); destroyQueue.Clear(); coroutines.Clear(); invokes.Clear(); toStart.Clear(); scenes.Clear();
             pendingLoad = -1; loadedLevel = -1; quit = false; fixedTime = 0; building = false;
             Time.Reset(); Input.Reset(); Physics.gravity = new Vector3(0, -9.81f, 0);
+            layers.RemoveRange(6, layers.Count - 6);
         }
 
         public static void RegisterScene(string name, Action build) { scenes.Add(new KeyValuePair<string, Action>(name, build)); }
@@ -120,9 +121,10 @@ namespace UnityEngine
                 if (!b.destroyed && b.enabled && b.gameObject.activeInHierarchy) Messages.Call(b, message);
         }
 
-        /// <summary>One frame of the player loop.</summary>
+        /// <summary>One frame of the player loop; a frame lasts at least its frame time of real time, as on a player's screen.</summary>
         public static void Frame()
         {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
             Time.BeginFrame();
             Input.BeginFrame();
             RunStarts();
@@ -152,6 +154,8 @@ namespace UnityEngine
             foreach (Object o in destroyQueue.ToList()) if (o) o.DestroyNow();
             destroyQueue.Clear();
             if (pendingLoad >= 0) { int index = pendingLoad; pendingLoad = -1; LoadScene(index); }
+            int rest = (int)(FrameTime * 1000 - clock.ElapsedMilliseconds);
+            if (rest > 0) System.Threading.Thread.Sleep(rest);
         }
 
         static void RunStarts()
