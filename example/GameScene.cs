@@ -27,12 +27,12 @@ namespace Example
             Set(gen, "regionSkipIDsList", skip);
 
             RegionManager regions = Make("RegionManager").AddComponent<RegionManager>();
-            PaintRegions(regions, out int stairs, out int corridors, out int rooms);
+            PaintRegions(regions, out int stairs, out int corridors, out int rooms, out int start);
             skip.regionSkipIds.Add(stairs);
 
             gen.roomPrefabs = new List<Room>
             {
-                RoomPrefab("StartRoom", rooms, new Vector3(1, 1, 1), 0, 1, Door(0, 0, Orientation.Horizontal)),
+                RoomPrefab("StartRoom", start, new Vector3(1, 1, 1), 0, 1, Door(0, 0, Orientation.Horizontal)),
                 RoomPrefab("EndRoom", rooms, new Vector3(1, 1, 1), 1, 1, Door(0, 0, Orientation.Horizontal)),
                 RoomPrefab("SpecialRoom", rooms, new Vector3(1, 1, 1), 2, 3, Door(0, 0, Orientation.Horizontal)),
                 RoomPrefab("GeneralRoom", rooms, new Vector3(2, 1, 2), 3, 6, Door(0, 0, Orientation.Horizontal), Door(2, 1, Orientation.Vertical)),
@@ -55,6 +55,7 @@ namespace Example
             gen.jointPrefabs = new List<DoorJoint> { Engine.Asset(Make("DoorJoint")).AddComponent<DoorJoint>() };
             gen.doorPrefabs = new List<DoorSpawnInfo> { Engine.Asset(Make("Door")).AddComponent<DoorSpawnInfo>() };
             gen.postProcessingPrefabs = new List<GameObject>();
+            AddPlayerScene();
             AddPostProcessing(gen);
 
             Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>();
@@ -65,19 +66,19 @@ namespace Example
             feasibility.leverPrefab = Lever();
             Make("PathCubeParent");
             AddAudio();
-            AddPlayerScene();
             AddGameExtras();
         }
 
         /// <summary>
         /// The ship's grid painted as the region painter would: ten two-storey stair columns along the middle row,
-        /// a corridor band around them, and rooms on both sides, on the two lowest floors.
+        /// a corridor band around them, and rooms on both sides, on the two lowest floors; the start room has a cell
+        /// of its own, where the player's spawn point lies.
         /// </summary>
-        static void PaintRegions(RegionManager manager, out int stairs, out int corridors, out int rooms)
+        static void PaintRegions(RegionManager manager, out int stairs, out int corridors, out int rooms, out int start)
         {
             manager.regions = new List<RegionEntry>();
             manager.InitialiseRegionData();
-            foreach (string name in new[] { "Stairs", "Corridors", "Rooms" })
+            foreach (string name in new[] { "Stairs", "Corridors", "Rooms", "Start" })
             {
                 manager.AddRegion();
                 manager.regions[manager.regions.Count - 1].regionName = name;
@@ -86,12 +87,13 @@ namespace Example
             stairs = manager.regions[1].regionID;
             corridors = manager.regions[2].regionID;
             rooms = manager.regions[3].regionID;
+            start = manager.regions[4].regionID;
             Set(manager, "stairsRegionID", stairs);
             for (int x = 0; x < Settings.ShipCubesCount.x; x++)
                 for (int y = 0; y < 2; y++)
                     for (int z = 0; z < Settings.ShipCubesCount.z; z++)
                     {
-                        int index = z == 4 && x % 5 == 2 ? 1 : z >= 3 && z <= 5 ? 2 : 3;
+                        int index = z == 4 && x % 5 == 2 ? 1 : z >= 3 && z <= 5 ? 2 : new Vector3(x, y, z) == StartCell ? 4 : 3;
                         var node = new Vector3(x, y, z);
                         manager.regionData[x].regionDataY[y].regionDataZ[z].regionID[index] = manager.regions[index].regionID;
                         manager.regions[0].associatedNodes.Remove(node);
@@ -135,7 +137,7 @@ namespace Example
             Set(room, "category", RoomCategory.GeneralCategory);
             Set(room, "canHaveLever", true);
             FurnishRoom(room);
-            PlayerRooms(room);
+            if (name == "EndRoom") EndRoomTrigger(room);
             return room;
         }
 

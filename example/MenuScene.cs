@@ -41,10 +41,6 @@ namespace Example
             source.playOnAwake = false;
             source.clip = new AudioClip();
             music.AddComponent<MusicScript>();
-            var sfx = Make("SFX");
-            sfx.AddComponent<AudioSource>();
-            sfx.AddComponent<AudioSource>();
-            sfx.AddComponent<SFXScript>();
         }
 
         static Menu.Button MenuButton(string text, float moveY)

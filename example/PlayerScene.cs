@@ -1,8 +1,7 @@
-// The game scene's player: the prefab that the start room's SpawnPrefabs places once the room is built, the UI texts
-// it writes to, the end room's trigger, and the instant gravity switch. Sounds are blank clips.
-using System.Collections.Generic;
+// The game scene's player, with its spawn point in the start room's cell, the UI texts it writes to, the end room's
+// trigger, the instant gravity switch, the power-ups and the camera that looks at the end room. Sounds are blank clips.
 using Solnelix.LevelGenerationTool;
-using Solnelix.LevelGenerationTool.Items;
+using Solnelix.LevelGenerationTool.LevelSettings;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,12 +9,16 @@ namespace Example
 {
     public static partial class Scenes
     {
-        /// <summary>The player's texts and the instant gravity switch, in the game scene.</summary>
+        /// <summary>The grid cell that only the start room may take.</summary>
+        static readonly Vector3 StartCell = new Vector3(4, 0, 7);
+
         static void AddPlayerScene()
         {
             foreach (string text in new[] { "EndGameText", "DistanceToEnd", "FloorText" }) Make(text).AddComponent<Text>();
+            var controller = Player().GetComponent<PlayerController>();
+            controller.specifySpawn = true;
+            controller.spawnPosition = Settings.ShipPos + Vector3.Scale(StartCell + new Vector3(0.5f, 0, 0.5f), Settings.CuboidDim) + new Vector3(0, 1.5f, 0);
             Make("GravitySwitch1").AddComponent<GravitySwitch1>();
-            // The power-ups that PowerUpManager places in the special rooms, and the camera that looks at the end room.
             GameObject powerUps = Make("PowerUps");
             powerUps.AddComponent<PowerUpManager>();
             foreach (string name in new[] { "room_powerup", "distance_powerup", "floor_powerup" })
@@ -23,32 +26,16 @@ namespace Example
             Make("endRoomCamera").AddComponent<Camera>();
         }
 
-        /// <summary>What the start and end rooms hold for the player: the spawn and the trigger that completes the level.</summary>
-        static void PlayerRooms(Room room)
+        /// <summary>The end room's trigger, which completes the level when the player enters it.</summary>
+        static void EndRoomTrigger(Room room)
         {
-            if (room.name == "StartRoom")
-            {
-                var spawn = room.gameObject.AddComponent<SpawnPrefabs>();
-                spawn.autoSpawn = false;
-                var item = new SpawnItem { prefab = Player() };
-                item.itemSettings.forcePosition = true;
-                item.itemSettings.minPosition = new Vector3(5, 1.5f, 5);
-                var collection = new ItemCollection { generalItemSettings = new DefaultItemSettings { childToThis = false } };
-                collection.settings.name = "Player";
-                collection.items.Add(item);
-                collection.spawnZones.Add(new ItemSpawnZone { zoneType = SpawnZoneType.Point });
-                spawn.itemCollections = new List<ItemCollection> { collection };
-            }
-            else if (room.name == "EndRoom")
-            {
-                var trigger = room.gameObject.AddComponent<BoxCollider>();
-                trigger.isTrigger = true;
-                trigger.center = new Vector3(5, 5, 5);
-                trigger.size = new Vector3(10, 10, 10);
-            }
+            var trigger = room.gameObject.AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.center = new Vector3(5, 5, 5);
+            trigger.size = new Vector3(10, 10, 10);
         }
 
-        /// <summary>The player prefab: a first-person rigidbody with its gravity switch, power-ups, sounds and camera.</summary>
+        /// <summary>The player: a first-person rigidbody with its gravity switch, power-ups, sounds and camera.</summary>
         public static GameObject Player()
         {
             GameObject player = Make("Player");
@@ -68,7 +55,7 @@ namespace Example
             GameObject camera = Make("Camera", player.transform, new Vector3(0, 0.8f, 0));
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
-            return Engine.Asset(player);
+            return player;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Example
             PostProcess<FinishGeneration>(gen).broadcastMessages = "OnGenerationComplete";
             QualitySettings.shadowDistance = 50f;
 
-            Camera cam = (GameObject.Find("Camera") ?? StandInCamera()).GetComponent<Camera>();
+            Camera cam = GameObject.Find("Camera").GetComponent<Camera>();
             cam.gameObject.AddComponent<LightCullingListener>().culling = lightCulling;
             RealtimeOcclusion2 search = occlusion.gameObject.AddComponent<RealtimeOcclusion2>();
             search.playerCamera = cam;
@@ -45,16 +45,6 @@ namespace Example
             GameObject go = Make(typeof(T).Name);
             gen.postProcessingPrefabs.Add(go);
             return go.AddComponent<T>();
-        }
-
-        // Stand-in for the player's camera ("Camera" under "Player", tagged MainCamera) until the player is in the
-        // scene; remove it then. A fixed point on the first storey, inside the start room for seed 7.
-        static GameObject StandInCamera()
-        {
-            GameObject cam = Make("Camera", null, new Vector3(335, 2, 115));
-            cam.tag = "MainCamera";
-            cam.AddComponent<Camera>();
-            return cam;
         }
 
         /// <summary>A lamp in the model of the named room prefab: its light, its bulb's on and off materials, then the GenericLight.</summary>

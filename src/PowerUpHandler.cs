@@ -48,14 +48,10 @@ public class PowerUpHandler : MonoBehaviour
     {
         setEndDistanceText();
         setFloorText();
-        // Must be found before initFloors, which reads its position.
-        endRoom = GameObject.Find("EndRoom (0)");
 
         //room showing initialisation
         // Create a new RenderTexture the size of the screen
         cameraTarget = new RenderTexture(UnityEngine.Screen.width, UnityEngine.Screen.height, 0);
-
-        initFloors();
 
         camera = GameObject.Find("endRoomCamera");
         camera.GetComponent<Camera>().targetTexture = cameraTarget;
@@ -118,6 +114,11 @@ public class PowerUpHandler : MonoBehaviour
 
     void OnTriggerEnter(Collider collider)
     {
+        // The level is built by the time a pickup can be touched, so the end room is found here;
+        // it must be found before initFloors, which reads its position.
+        endRoom = GameObject.Find("EndRoom (0)");
+        initFloors();
+
         // Names must match exactly. The pickup is destroyed on contact, so each one counts only
         // once.
         switch (collider.gameObject.name)

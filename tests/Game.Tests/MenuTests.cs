@@ -51,7 +51,7 @@ namespace Game.Tests
             Assert.Equal(Example.Scenes.GameName, Application.loadedLevelName);
             Assert.True(source.isPlaying);
             Assert.Equal(music, source.volume, 4);
-            Assert.All(GameObject.Find("SFX").GetComponents<AudioSource>(), s => Assert.Equal(sfx, s.volume, 4));
+            Assert.All(GameObject.Find("Player").GetComponents<AudioSource>(), s => Assert.Equal(sfx, s.volume, 4));
         }
 
         // Each submenu pushes the state Escape returns to, once per click; Menu is never popped.
