@@ -42,9 +42,10 @@ namespace UnityEngine
 
         internal class Pending { public MonoBehaviour owner; public string method; public float at; }
 
-        /// <summary>Forgets every object, scene and timer: a fresh start of the engine.</summary>
+        /// <summary>Forgets every object, scene and timer: a fresh start of the engine. The old objects are gone, so references scripts kept to them compare equal to null.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in roots.ToList()) go.DestroyNow();
             roots.Clear(); destroyQueue.Clear(); coroutines.Clear(); invokes.Clear(); toStart.Clear(); scenes.Clear();
             pendingLoad = -1; loadedLevel = -1; quit = false; fixedTime = 0; building = false;
             Time.Reset(); Input.Reset(); Physics.gravity = new Vector3(0, -9.81f, 0);
