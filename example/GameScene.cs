@@ -52,6 +52,8 @@ namespace Example
                 Corridor("CorridorTJunction", corridors, ConnectorType.TJunction, Door(0, 0, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
                 Corridor("CorridorFourWay", corridors, ConnectorType.FourWay, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
             };
+            // Paths from room doors cross the rooms' region to the corridor band, so corridor pieces are laid there too.
+            foreach (Room corridor in gen.corridorPrefabs) corridor.regionsCustomIDs.Add(rooms);
             gen.jointPrefabs = new List<DoorJoint> { Engine.Asset(Make("DoorJoint")).AddComponent<DoorJoint>() };
             gen.doorPrefabs = new List<DoorSpawnInfo> { Engine.Asset(Make("Door")).AddComponent<DoorSpawnInfo>() };
             gen.postProcessingPrefabs = new List<GameObject>();
