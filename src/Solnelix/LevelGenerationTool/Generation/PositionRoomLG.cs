@@ -256,7 +256,7 @@ namespace Solnelix.LevelGenerationTool.Generation
         /// Rejects an end room placed too close to the start room. The straight-line distance
         /// between the computed position and the object named StartRoom (0) must be at least a
         /// quarter of the ship's x dimension. With ShipDim.x = 80 the threshold is 20, so a
-        /// distance of 18 removes the room's appendages and cancels its path. Rooms with any other
+        /// distance of 18 cancels its path and deletes it. Rooms with any other
         /// name pass through untouched, and a missing start room only logs a warning.
         /// </summary>
         public static void calculateDistance(Room _room, Vector3 finalPos)
@@ -275,14 +275,14 @@ namespace Solnelix.LevelGenerationTool.Generation
                         // Vector3.Distance between the same two points.
                         distanceBetweenRooms = Mathf.Sqrt(Mathf.Pow(finalPos.x - (startRoom.transform.position.x), 2) + Mathf.Pow(finalPos.y - (startRoom.transform.position.y), 2) + Mathf.Pow(finalPos.z - (startRoom.transform.position.z), 2));
 
-                        // Both undo steps run only for a rejected end room; a distance at or above
-                        // the threshold leaves the placement intact.
+                        // Only a rejected end room is undone; its appendages are not saved yet, so
+                        // only its path is cancelled. A distance at or above the threshold leaves
+                        // the placement intact.
                         if (distanceBetweenRooms < LevelSettings.Settings.ShipDim.x / 4f)
                         {
                             Debug.LogWarning("distance between rooms denied, distance: " + distanceBetweenRooms);
 
 
-                            RoomAppendageData.RemoveRoomAppendages(_room);
                             LevelGeneration.Instance.CancelPath(_room, 1, true);
 
 
