@@ -42,7 +42,7 @@ namespace UnityEngine
 
         internal class Pending { public MonoBehaviour owner; public string method; public float at; }
 
-        /// <summary>Forgets every object, scene and timer: a fresh start of the engine.</summary>
+        /// <summary>Forgets every object, scene and timer: a fresh start of the engine. The old objects are gone, so references scripts kept to them compare equal to null.</summary>
         public static void Reset()
         {
             foreach (GameObject go in roots.ToList()) go.DestroyNow();
