@@ -46,11 +46,11 @@ namespace Example
             };
             gen.corridorPrefabs = new List<Room>
             {
-                Corridor("CorridorEnd", corridors, rooms, ConnectorType.End, Door(0, 0, Orientation.Horizontal)),
-                Corridor("CorridorStraight", corridors, rooms, ConnectorType.Straight, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal)),
-                Corridor("CorridorCorner", corridors, rooms, ConnectorType.Corner, Door(0, 0, Orientation.Horizontal), Door(0, 0, Orientation.Vertical)),
-                Corridor("CorridorTJunction", corridors, rooms, ConnectorType.TJunction, Door(0, 0, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
-                Corridor("CorridorFourWay", corridors, rooms, ConnectorType.FourWay, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
+                Corridor("CorridorEnd", corridors, ConnectorType.End, Door(0, 0, Orientation.Horizontal)),
+                Corridor("CorridorStraight", corridors, ConnectorType.Straight, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal)),
+                Corridor("CorridorCorner", corridors, ConnectorType.Corner, Door(0, 0, Orientation.Horizontal), Door(0, 0, Orientation.Vertical)),
+                Corridor("CorridorTJunction", corridors, ConnectorType.TJunction, Door(0, 0, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
+                Corridor("CorridorFourWay", corridors, ConnectorType.FourWay, Door(0, 0, Orientation.Horizontal), Door(0, 1, Orientation.Horizontal), Door(0, 0, Orientation.Vertical), Door(1, 0, Orientation.Vertical)),
             };
             // Paths from room doors cross the rooms' region to the corridor band, so corridor pieces are laid there too.
             foreach (Room corridor in gen.corridorPrefabs) corridor.regionsCustomIDs.Add(rooms);
@@ -152,11 +152,9 @@ namespace Example
             return room;
         }
 
-        // Corridors run through the corridor band and between the rooms, so their pieces may stand in either region.
-        static Room Corridor(string name, int region, int rooms, ConnectorType shape, params DoorData[] doors)
+        static Room Corridor(string name, int region, ConnectorType shape, params DoorData[] doors)
         {
             Room room = Piece(name, region, Vector3.one, RoomStructure.Corridor, doors);
-            room.regionsCustomIDs.Add(rooms);
             Set(room, "roomConnectionsType", shape);
             Set(room, "canHaveLever", true);
             return room;
