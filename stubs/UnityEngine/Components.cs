@@ -110,28 +110,32 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public Vector3[] vertices = new Vector3[0];
-        public Vector3[] normals = new Vector3[0];
-        public Vector4[] tangents = new Vector4[0];
-        public Vector2[] uv = new Vector2[0];
-        public Vector2[] uv2 = new Vector2[0];
+        // Each array reads and writes as a copy, as the engine's do.
+        Vector3[] verts = new Vector3[0], norms = new Vector3[0];
+        Vector4[] tans = new Vector4[0];
+        Vector2[] uv1 = new Vector2[0], uv2s = new Vector2[0];
+        public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
+        public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = (Vector3[])value.Clone(); } }
+        public Vector4[] tangents { get { return (Vector4[])tans.Clone(); } set { tans = (Vector4[])value.Clone(); } }
+        public Vector2[] uv { get { return (Vector2[])uv1.Clone(); } set { uv1 = (Vector2[])value.Clone(); } }
+        public Vector2[] uv2 { get { return (Vector2[])uv2s.Clone(); } set { uv2s = (Vector2[])value.Clone(); } }
         readonly List<int[]> subMeshes = new List<int[]> { new int[0] };
-        public int vertexCount { get { return vertices.Length; } }
+        public int vertexCount { get { return verts.Length; } }
         public int subMeshCount
         {
             get { return subMeshes.Count; }
             set { while (subMeshes.Count < value) subMeshes.Add(new int[0]); if (value < subMeshes.Count) subMeshes.RemoveRange(value, subMeshes.Count - value); }
         }
-        public int[] triangles { get { return subMeshes.SelectMany(s => s).ToArray(); } set { subMeshes.Clear(); subMeshes.Add(value); } }
-        public int[] GetTriangles(int submesh) { return subMeshes[submesh]; }
-        public void SetTriangles(int[] tris, int submesh) { subMeshCount = Math.Max(subMeshCount, submesh + 1); subMeshes[submesh] = tris; }
+        public int[] triangles { get { return subMeshes.SelectMany(s => s).ToArray(); } set { subMeshes.Clear(); subMeshes.Add((int[])value.Clone()); } }
+        public int[] GetTriangles(int submesh) { return (int[])subMeshes[submesh].Clone(); }
+        public void SetTriangles(int[] tris, int submesh) { subMeshCount = Math.Max(subMeshCount, submesh + 1); subMeshes[submesh] = (int[])tris.Clone(); }
         public Bounds bounds
         {
             get
             {
-                if (vertices.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
-                var b = new Bounds(vertices[0], Vector3.zero);
-                foreach (Vector3 v in vertices) b.Encapsulate(v);
+                if (verts.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
+                var b = new Bounds(verts[0], Vector3.zero);
+                foreach (Vector3 v in verts) b.Encapsulate(v);
                 return b;
             }
         }
@@ -141,9 +145,11 @@ namespace UnityEngine
         {
             Vector3 h = size * 0.5f;
             var m = new Mesh { name = "Box" };
-            m.vertices = new Vector3[8];
-            for (int i = 0; i < 8; i++) m.vertices[i] = new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z);
-            m.normals = m.vertices.Select(v => v.normalized).ToArray();
+            var corners = new Vector3[8];
+            for (int i = 0; i < 8; i++) corners[i] = new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z);
+            m.vertices = corners;
+            m.normals = corners.Select(v => v.normalized).ToArray();
+            m.tangents = Enumerable.Repeat(new Vector4(1, 0, 0, -1), 8).ToArray();
             m.uv = new Vector2[8];
             m.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
             return m;
