@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: plain physics, not a physics engine. Colliders are world boxes; bodies fall, move,
-// are pushed out of the solid boxes they enter, and raise trigger messages; rays hit the boxes.
+// are pushed out of the solid boxes they enter (raising OnCollisionEnter on first contact), and raise trigger messages;
+// rays hit the boxes.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -42,7 +43,7 @@ namespace UnityEngine
         public CollisionDetectionMode collisionDetectionMode;
         internal Vector3 force;
         internal int stillSteps;
-        internal readonly HashSet<Collider> touching = new HashSet<Collider>();
+        internal readonly HashSet<Collider> touching = new HashSet<Collider>(), contacts = new HashSet<Collider>();
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
         {
@@ -115,15 +116,23 @@ namespace UnityEngine
             foreach (Rigidbody body in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToList())
             {
                 var own = body.GetComponentsInChildren<Collider>().Where(c => c.enabled).ToList();
+                var hit = new Dictionary<Collider, Collider>();
                 if (!body.isKinematic)
                 {
                     body.velocity += ((body.useGravity ? gravity : Vector3.zero) + body.force / body.mass) * dt;
                     body.transform.position += body.velocity * dt;
                     foreach (Collider mine in own.Where(c => !c.isTrigger))
                         foreach (Collider other in colliders)
-                            if (!other.isTrigger && !own.Contains(other) && other.attachedRigidbody != body) PushOut(body, mine, other);
+                            if (!other.isTrigger && !own.Contains(other) && other.attachedRigidbody != body && PushOut(body, mine, other)) hit[other] = mine;
                     body.stillSteps = body.velocity.sqrMagnitude < body.sleepThreshold ? body.stillSteps + 1 : 0;
                 }
+                foreach (var pair in hit.Where(p => !body.contacts.Contains(p.Key)).ToList())
+                {
+                    pair.Key.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = pair.Value }, SendMessageOptions.DontRequireReceiver);
+                    if (body) body.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = pair.Key }, SendMessageOptions.DontRequireReceiver);
+                }
+                body.contacts.Clear();
+                body.contacts.UnionWith(hit.Keys);
                 body.force = Vector3.zero;
                 var now = new HashSet<Collider>();
                 foreach (Collider mine in own)
@@ -142,15 +151,15 @@ namespace UnityEngine
             if (other && body) body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
         }
 
-        static void PushOut(Rigidbody body, Collider mine, Collider other)
+        static bool PushOut(Rigidbody body, Collider mine, Collider other)
         {
             Bounds a = mine.bounds, b = other.bounds;
-            if (!a.Intersects(b)) return;
+            if (!a.Intersects(b)) return false;
             int axis = -1; float best = float.PositiveInfinity, sign = 0;
             for (int i = 0; i < 3; i++)
             {
                 float up = b.max[i] - a.min[i], down = a.max[i] - b.min[i];
-                if (up <= 1e-4f || down <= 1e-4f) return;
+                if (up <= 1e-4f || down <= 1e-4f) return false;
                 float depth = Mathf.Min(up, down);
                 if (depth < best) { best = depth; axis = i; sign = up < down ? 1 : -1; }
             }
@@ -159,6 +168,7 @@ namespace UnityEngine
             body.transform.position += shift;
             Vector3 v = body.velocity;
             if (v[axis] * sign < 0) { v[axis] = 0; body.velocity = v; }
+            return true;
         }
     }
 }
