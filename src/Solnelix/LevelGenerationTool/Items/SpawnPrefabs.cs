@@ -467,9 +467,10 @@ namespace Solnelix.LevelGenerationTool.Items
 		{
 			// preset my values
 			Vector3 returnScale = _item.prefab.transform.localScale;
-			// A position of exactly Vector3.zero spawns nothing, including a position whose offset
+			// A position of exactly Vector3.zero spawns nothing: GetSpawnPosition, which picks the
+			// zone MyGetSpawnPosition reads, found no point clear of earlier spawns, or the offset
 			// and zone position happen to cancel out.
-			Vector3 returnPos = MyGetSpawnPosition(_collection, _item);
+			Vector3 returnPos = GetSpawnPosition(_collection, _item) == Vector3.zero ? Vector3.zero : MyGetSpawnPosition(_collection, _item);
 			// quit before anything if this number is invalid
 			if (returnPos == Vector3.zero) { return; }
 
