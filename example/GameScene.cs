@@ -56,8 +56,9 @@ namespace Example
             gen.doorPrefabs = new List<DoorSpawnInfo> { Engine.Asset(Make("Door")).AddComponent<DoorSpawnInfo>() };
             gen.postProcessingPrefabs = new List<GameObject>();
             AddPostProcessing(gen);
+            AddKeyItemSystem(gen);
 
-            Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>();
+            SeparationGroups(Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>());
             Make("noFrictionMaterial").AddComponent<noFrictionMaterial>().noFrictionMat = new PhysicMaterial();
             Make("FeasibilityCheck").AddComponent<FeasibilityCheck>().enabled = false;
             AddGameExtras();
