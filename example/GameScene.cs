@@ -59,8 +59,9 @@ namespace Example
             gen.postProcessingPrefabs = new List<GameObject>();
             AddPlayerScene();
             AddPostProcessing(gen);
+            AddKeyItemSystem(gen);
 
-            Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>();
+            SeparationGroups(Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>());
             Make("noFrictionMaterial").AddComponent<noFrictionMaterial>().noFrictionMat = new PhysicMaterial();
             var feasibility = Make("FeasibilityCheck").AddComponent<FeasibilityCheck>();
             feasibility.enabled = false;
