@@ -58,8 +58,8 @@ namespace Example
             gen.doorPrefabs = new List<DoorSpawnInfo> { Engine.Asset(Make("Door")).AddComponent<DoorSpawnInfo>() };
             gen.postProcessingPrefabs = new List<GameObject>();
             AddPlayerScene();
-            AddPostProcessing(gen);
             AddKeyItemSystem(gen);
+            AddPostProcessing(gen);
 
             SeparationGroups(Make("SeparateObjectsManager").AddComponent<SeparateObjectsManager>());
             Make("noFrictionMaterial").AddComponent<noFrictionMaterial>().noFrictionMat = new PhysicMaterial();

@@ -30,12 +30,13 @@ namespace Example
 
             foreach (var pieces in new[] { gen.roomPrefabs, gen.stairPrefabs, gen.corridorPrefabs })
                 foreach (Room piece in pieces)
-                {
-                    Vector3 size = Vector3.Scale(piece.GridSize, Settings.CuboidDim);
-                    GameObject shell = Make("Shell", piece.roomModels[0].model.transform, size * 0.5f);
-                    shell.AddComponent<MeshFilter>().sharedMesh = Mesh.Box(size - Vector3.one);
-                    shell.AddComponent<MeshRenderer>();
-                }
+                    foreach (var model in piece.roomModels)
+                    {
+                        Vector3 size = Vector3.Scale(piece.GridSize, Settings.CuboidDim);
+                        GameObject shell = Make("Shell", model.model.transform, size * 0.5f);
+                        shell.AddComponent<MeshFilter>().sharedMesh = Mesh.Box(size - Vector3.one);
+                        shell.AddComponent<MeshRenderer>();
+                    }
             Lamp(gen, "GeneralRoom", new Vector3(10, 8, 10), GenericLight.LightTypes.Normal);
             Lamp(gen, "SpecialRoom", new Vector3(5, 8, 5), GenericLight.LightTypes.Flickering2);
         }

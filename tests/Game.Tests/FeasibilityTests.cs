@@ -32,9 +32,7 @@ namespace Game.Tests
         [Fact]
         public void Route_JoinsStartToEnd_WithLeversBeforeEachShaft()
         {
-            Example.Scenes.Seed = 7;
-            Example.Scenes.Start(Example.Scenes.GameName);
-            Host.Run("frames 700");
+            PlayerTests.Level(4);
             var check = Object.FindObjectOfType<FeasibilityCheck>();
             var route = (List<GameObject>)typeof(FeasibilityCheck).GetField("finalRooms", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(check);
             Room start = GameObject.Find("StartRoom (0)").GetComponent<Room>(), end = GameObject.Find("EndRoom (0)").GetComponent<Room>();

@@ -16,9 +16,19 @@ namespace Game.Tests
             Engine.LoadScene(0);
         }
 
+        // The game scene with its level built from the seed.
+        internal static void Level(int seed)
+        {
+            Example.Scenes.Seed = seed;
+            Example.Scenes.Start(Example.Scenes.GameName);
+            for (int i = 0; i < 2000 && !Solnelix.LevelGenerationTool.LevelGeneration.Instance.finishedGenerating; i++) Host.Run("frames 1");
+            Host.Run("frames 5");
+        }
+
         // The player prefab on a wide floor whose top is at the given height.
         internal static GameObject BarePlayer(float height = 0, System.Action build = null)
         {
+            GameObject player = null;
             Bare(() =>
             {
                 new GameObject("endRoomCamera").AddComponent<Camera>();
@@ -26,8 +36,9 @@ namespace Game.Tests
                 floor.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 1000);
                 floor.transform.position = new Vector3(0, height - 0.5f, 0);
                 build?.Invoke();
+                player = Example.Scenes.Player();
+                player.transform.position = new Vector3(0, height + 1, 0);
             });
-            GameObject player = Object.Instantiate(Example.Scenes.Player(), new Vector3(0, height + 1, 0), Quaternion.identity);
             Host.Run("frames 2");
             return player;
         }
@@ -36,9 +47,7 @@ namespace Game.Tests
         [Fact]
         public void Player_WalksJumpsSwitchesGravityAtLeverAndCompletesLevel()
         {
-            Example.Scenes.Seed = 7;
-            Example.Scenes.Start(Example.Scenes.GameName);
-            Host.Run("frames 700");
+            Level(4);
             Transform player = Object.FindObjectOfType<PlayerController>().transform;
             Vector3 start = player.position;
 
@@ -53,7 +62,7 @@ namespace Game.Tests
             Host.Run("frames 60");
             Assert.Equal(ground, player.position.y, 2);
 
-            Switcher lever = Object.FindObjectsOfType<Switcher>().First(s => s.name.EndsWith("_added"));
+            Switcher lever = Object.FindObjectsOfType<Switcher>().First(s => s.name.EndsWith("_added") && (s.orientA == Orient.NegY || s.orientB == Orient.NegY));
             player.position = lever.transform.position;
             Host.Run("frames 2");
             var gravity = player.GetComponent<GravitySwitch>();

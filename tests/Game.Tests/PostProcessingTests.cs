@@ -30,6 +30,8 @@ namespace Game.Tests
                 crate.useGravity = false;
                 for (int i = 0; i < 2000 && !LevelGeneration.Instance.finishedGenerating; i++) Program.Run("frames 1");
                 Program.Run("frames 2");
+                // The tests carry the player's camera where they look from.
+                Object.FindObjectOfType<PlayerController>().GetComponent<Rigidbody>().isKinematic = true;
             }
         }
 
@@ -49,9 +51,9 @@ namespace Game.Tests
 
         static void LookFrom(Vector3 at, Vector3 toward)
         {
-            Transform cam = References.Cam.transform;
-            cam.position = at;
-            cam.rotation = Quaternion.LookRotation(toward - at);
+            Transform cam = References.Cam.transform, player = cam.parent;
+            player.rotation = Quaternion.LookRotation(toward - at);
+            player.position += at - cam.position;
             Program.Run("frames 2");
         }
 
@@ -74,7 +76,7 @@ namespace Game.Tests
         [Fact]
         public void Cullers_GoOnEveryRendererOfTheMask_AndAMovingBodyReRegistersWhereItGoes()
         {
-            Assert.All(Object.FindObjectsOfType<Renderer>().Where(r => r.gameObject.layer == 0), r => Assert.NotNull(r.GetComponent<RenderCuller>()));
+            Assert.All(Object.FindObjectsOfType<Renderer>().Where(r => r.gameObject.layer == 0), r => Assert.True(r.GetComponent<RenderCuller>() != null, r.transform.parent.name + "/" + r.name));
             RenderCuller culler = level.crate.GetComponent<RenderCuller>();
             Assert.False(culler.isStatic);
             Assert.NotNull(level.crate.GetComponent<MoveRenderCuller>());
@@ -150,11 +152,16 @@ namespace Game.Tests
             Vector3 at = Centre(start.regionNode);
             LookFrom(at, Centre(across.regionNode));
             VisibilityData target = Data(Centre(across.regionNode));
-            Assert.Contains(target, RealtimeOcclusion2.Instance.Find(at, new List<VisibilityData>()));
-
-            foreach (NodeData c in between) NodeData.Disconnect(c, across);
-            try { Assert.DoesNotContain(target, RealtimeOcclusion2.Instance.Find(at, new List<VisibilityData>())); }
-            finally { foreach (NodeData c in between) NodeData.Connect(c, across); }
+            // The room's own no-culling faces are opened for the test and put back after it.
+            bool[][] kept = cells.Select(c => (bool[])c.connectedNodesUDLRFB.Clone()).ToArray();
+            try
+            {
+                foreach (NodeData c in between) { NodeData.Connect(c, start); NodeData.Connect(c, across); }
+                Assert.Contains(target, RealtimeOcclusion2.Instance.Find(at, new List<VisibilityData>()));
+                foreach (NodeData c in between) NodeData.Disconnect(c, across);
+                Assert.DoesNotContain(target, RealtimeOcclusion2.Instance.Find(at, new List<VisibilityData>()));
+            }
+            finally { for (int i = 0; i < cells.Length; i++) cells[i].connectedNodesUDLRFB = kept[i]; }
         }
 
         [Fact]

@@ -12,9 +12,7 @@ namespace Game.Tests
         [Fact]
         public void PickUps_LandInSpecialRooms_AndEachShowsItsHint()
         {
-            Example.Scenes.Seed = 7;
-            Example.Scenes.Start(Example.Scenes.GameName);
-            Host.Run("frames 700");
+            PlayerTests.Level(4);
             Transform player = Object.FindObjectOfType<PlayerController>().transform;
             var handler = player.GetComponent<PowerUpHandler>();
             GameObject endRoom = GameObject.Find("EndRoom (0)");
@@ -41,7 +39,7 @@ namespace Game.Tests
             Assert.Contains(GUI.drawn, w => w.kind == "Texture");
         }
 
-        // The floor hint counts floors of CuboidDim.y between the player and the end room.
+        // The floor hint, once its pickup is touched, counts floors of CuboidDim.y between the player and the end room.
         [Theory]
         [InlineData(0f, "is located 1 floors up")]
         [InlineData(10f, "is located on this floor")]
@@ -53,8 +51,10 @@ namespace Game.Tests
                 new GameObject("EndRoom (0)").transform.position = new Vector3(50, 10, 0);
                 new GameObject("FloorText").AddComponent<Text>();
                 new GameObject("DistanceToEnd").AddComponent<Text>();
+                var pickUp = new GameObject("floor_powerup");
+                pickUp.AddComponent<BoxCollider>().isTrigger = true;
+                pickUp.transform.position = new Vector3(0, height + 1, 0);
             });
-            player.GetComponent<PowerUpHandler>().floorPowerUp = true;
             Host.Run("frames 2");
             Assert.EndsWith(expected, GameObject.Find("FloorText").GetComponent<Text>().text);
         }

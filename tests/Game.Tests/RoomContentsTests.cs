@@ -17,15 +17,15 @@ namespace Game.Tests;
 public class RoomContentsTests
 {
     // One level of the game scene (seed 7) serves the scene checks; the other tests only add loose objects to it.
+    static LevelGeneration level;
     static LevelGeneration Level()
     {
-        var gen = Object.FindObjectOfType<LevelGeneration>();
-        if (gen != null && gen.finishedGenerating) return gen;
+        if (level != null && level.finishedGenerating) return level;
         Scenes.Seed = 7;
         Scenes.Start(Scenes.GameName);
         Scenes.Seed = 0;
         Program.Run("frames 200");
-        return LevelGeneration.Instance;
+        return level = LevelGeneration.Instance;
     }
 
     static List<Transform> Rooms(string kind) => Kids(GameObject.Find("RoomParent").transform, kind + " (");
