@@ -60,7 +60,8 @@ namespace Example
 
         static void Dump(Transform t, int depth)
         {
-            var parts = t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
+            var parts = t.GetComponents<Component>().Where(c => !(c is Transform))
+                .Select(c => c.GetType().Name + ((c as Behaviour)?.enabled == false || (c as Renderer)?.enabled == false ? " (off)" : ""));
             Console.WriteLine(new string(' ', depth * 2) + t.name + " " + t.position + " [" + string.Join(", ", parts) + "]"
                 + (t.gameObject.activeSelf ? "" : " (inactive)"));
             foreach (Transform child in t) Dump(child, depth + 1);
