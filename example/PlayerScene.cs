@@ -26,9 +26,10 @@ namespace Example
             Make("endRoomCamera").AddComponent<Camera>();
         }
 
-        /// <summary>The end room's trigger, which completes the level when the player enters it.</summary>
+        /// <summary>The end room's trigger, which completes the level when the player enters it, and its exit waypoint.</summary>
         static void EndRoomTrigger(Room room)
         {
+            Make("ExitWaypoint", room.transform, new Vector3(5, 5, 5)).AddComponent<Waypoint>();
             var trigger = room.gameObject.AddComponent<BoxCollider>();
             trigger.isTrigger = true;
             trigger.center = new Vector3(5, 5, 5);

@@ -1,8 +1,7 @@
 // The small scripts' objects, each in the scene it belongs to, and the host's stand-ins for what the editor wired to
 // them: the UI buttons' persistent onClick calls, and the character that PlaceTargetWithMouse sends its target to.
-// Waypoint has no object of its own in the game scene: it looks for "EndRoom (0)" only at its Start, as PlayerController
-// does, and draws on the main camera, so it rides with the player and its camera, which come with the built level; an
-// object of the scene would start in the first frame, frames before the generator has made the end room.
+// Waypoint is not here: it sits on the end room's "ExitWaypoint" (PlayerScene.cs), so that it starts once the
+// generator has made the end room it looks for.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

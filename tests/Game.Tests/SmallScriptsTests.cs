@@ -151,12 +151,7 @@ namespace Game.Tests
         [Fact]
         public void Waypoint_LogsWhereTheEndRoomIsOnTheMainCamerasScreen()
         {
-            Scenes.Start(Scenes.GameName);
-            // Stand-ins for the generator's end room and the player's camera that carries the waypoint.
-            new GameObject("EndRoom (0)").transform.position = new Vector3(3, 1, 20);
-            var playerCamera = new GameObject("Player Camera") { tag = "MainCamera" };
-            playerCamera.AddComponent<Camera>();
-            playerCamera.AddComponent<Waypoint>();
+            PlayerTests.Level(4);
 
             string log = Output(() => Program.Run("frames 1"));
 
