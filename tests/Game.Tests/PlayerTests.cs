@@ -16,11 +16,12 @@ namespace Game.Tests
             Engine.LoadScene(0);
         }
 
-        // The game scene with its level built from the seed.
-        internal static void Level(int seed)
+        // The game scene with its level built from the seed; setUp runs on the loaded scene before the generator begins.
+        internal static void Level(int seed, System.Action setUp = null)
         {
             Example.Scenes.Seed = seed;
             Example.Scenes.Start(Example.Scenes.GameName);
+            setUp?.Invoke();
             for (int i = 0; i < 2000 && !Solnelix.LevelGenerationTool.LevelGeneration.Instance.finishedGenerating; i++) Host.Run("frames 1");
             Host.Run("frames 5");
         }

@@ -20,16 +20,17 @@ namespace Game.Tests
 
             public Level()
             {
-                Scenes.Seed = 7;
-                Scenes.Start(Scenes.GameName);
-                // A loose body on the culled layer inside the level, for the moving culler to follow.
-                GameObject go = Scenes.Make("Crate", GameObject.Find("LevelGenerationExample").transform, new Vector3(335, 2, 115));
-                go.AddComponent<MeshFilter>().sharedMesh = Mesh.Box(Vector3.one);
-                go.AddComponent<MeshRenderer>();
-                crate = go.AddComponent<Rigidbody>();
-                crate.useGravity = false;
-                for (int i = 0; i < 2000 && !LevelGeneration.Instance.finishedGenerating; i++) Program.Run("frames 1");
-                Program.Run("frames 2");
+                Rigidbody body = null;
+                PlayerTests.Level(7, () =>
+                {
+                    // A loose body on the culled layer inside the level, for the moving culler to follow.
+                    GameObject go = Scenes.Make("Crate", GameObject.Find("LevelGenerationExample").transform, new Vector3(335, 2, 115));
+                    go.AddComponent<MeshFilter>().sharedMesh = Mesh.Box(Vector3.one);
+                    go.AddComponent<MeshRenderer>();
+                    body = go.AddComponent<Rigidbody>();
+                    body.useGravity = false;
+                });
+                crate = body;
                 // The tests carry the player's camera where they look from.
                 Object.FindObjectOfType<PlayerController>().GetComponent<Rigidbody>().isKinematic = true;
             }

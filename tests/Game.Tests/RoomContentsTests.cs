@@ -21,10 +21,7 @@ public class RoomContentsTests
     static LevelGeneration Level()
     {
         if (level != null && level.finishedGenerating) return level;
-        Scenes.Seed = 7;
-        Scenes.Start(Scenes.GameName);
-        Scenes.Seed = 0;
-        Program.Run("frames 200");
+        PlayerTests.Level(7);
         return level = LevelGeneration.Instance;
     }
 
