@@ -391,13 +391,10 @@ namespace Solnelix.LevelGenerationTool.Generation
                 currentNode = currentNode.PreviousNode;
             }
 
-            // After the walk currentNode is the distance-0 node, so this tests the start node's
-            // PathType before recording the count of newly claimed cells in CorridorMagnitudes.
-            if (currentNode.PathType == RoomStructure.None)
-            {
-                if (path >= 0)
-                    LevelGeneration.Instance.CorridorMagnitudes.Add(path);
-            }
+            // Every laid path records its count of newly claimed cells in CorridorMagnitudes, so
+            // that CancelPath can undo it.
+            if (path >= 0)
+                LevelGeneration.Instance.CorridorMagnitudes.Add(path);
 
             // nextNode still holds the copy of the last expanded node: the end cell, or the cell
             // beside the found corridor.

@@ -298,17 +298,8 @@ namespace Solnelix.LevelGenerationTool.Generation
 									// exits the while loop
 									success = true;
 
-									bool buildingAbove = false;
-
-									for(int x = 0; x < middles.Count; x++){
-										if(middles[x] == toSpawn){
-											buildingAbove = true;
-											break;
-										}
-									}
-
-									if(buildingAbove)
-										secondHeight++;
+									// After a placed middle of either kind the shaft moves up one storey.
+									secondHeight++;
 									
 									break;
 								}
