@@ -156,6 +156,9 @@ namespace Example
         static Room Corridor(string name, int region, ConnectorType shape, params DoorData[] doors)
         {
             Room room = Piece(name, region, Vector3.one, RoomStructure.Corridor, doors);
+            // A line-of-sight joint at each opening, so the visibility search sees along the corridor.
+            foreach (DoorData door in doors)
+                room.LOSJointData.Add(new LineOfSightData { x = door.x, z = door.z, floor = door.floor, initialOrientation = door.initialOrientation, currentOrientation = door.currentOrientation });
             Set(room, "roomConnectionsType", shape);
             Set(room, "canHaveLever", true);
             return room;

@@ -50,6 +50,14 @@ namespace Game.Tests
         }
         static VisibilityData Data(Vector3 world) { return BakedOcclusion.Instance.GetData(world); }
 
+        static Room Piece(Vector3 node) { return GameObject.Find("CorridorParent").GetComponentsInChildren<Room>().FirstOrDefault(p => p.RegionNode == node); }
+        // The middle of a straight run of corridor pieces nine cells long along x.
+        static Vector3 StraightRun()
+        {
+            return GameObject.Find("CorridorParent").GetComponentsInChildren<Room>().Select(p => p.RegionNode)
+                .First(n => Enumerable.Range(-4, 9).All(i => Piece(n + Vector3.right * i) != null));
+        }
+
         static void LookFrom(Vector3 at, Vector3 toward)
         {
             Transform cam = References.Cam.transform, player = cam.parent;
@@ -72,6 +80,34 @@ namespace Game.Tests
             LookFrom(farAt, farAt + Vector3.forward);
             Assert.True(Shell(far).enabled);
             Assert.False(Shell(start).enabled);
+        }
+
+        // Standing in a straight corridor, the camera sees the pieces ahead along it; one behind it, out of the search's reach, is hidden.
+        [Fact]
+        public void Occlusion_SeesAlongAStraightCorridor()
+        {
+            Vector3 node = StraightRun();
+            LookFrom(Centre(node), Centre(node + Vector3.right * 4));
+            Assert.True(Shell(Piece(node + Vector3.right * 4)).enabled);
+            Assert.False(Shell(Piece(node - Vector3.right * 3)).enabled);
+        }
+
+        // A body that moves into the camera's cell is shown in the frame it enters, with no visibility update between.
+        [Fact]
+        public void MovingBody_IsShownAsItEntersTheCameraCell()
+        {
+            Vector3 node = StraightRun();
+            LookFrom(Centre(node), Centre(node + Vector3.right));
+            Renderer crate = level.crate.GetComponent<Renderer>();
+            level.crate.position = Centre(node - Vector3.right * 2) + Vector3.forward * 3;
+            Program.Run("frames 2");
+            Assert.False(crate.enabled);
+
+            level.crate.velocity = Vector3.right * 20;
+            Program.Run("frames 40");
+            level.crate.velocity = Vector3.zero;
+            Assert.Same(Data(References.Cam.transform.position), Data(level.crate.position));
+            Assert.True(crate.enabled);
         }
 
         [Fact]

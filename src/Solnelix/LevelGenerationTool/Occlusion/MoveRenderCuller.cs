@@ -1,8 +1,8 @@
 /*
  * Keeps a moving object's RenderCuller attached to the right grid cells. Start finds the Rigidbody
  * on a parent or on the object itself, and Update re-registers the culler with BakedOcclusion
- * whenever that body is awake and has moved. A move of more than one unit also asks for a
- * visibility refresh.
+ * whenever that body is awake and has moved, then shows or hides it by the cells it now covers. A
+ * move of more than one unit also asks for a visibility refresh.
  */
 using Solnelix.LevelGenerationTool.Helper;
 using UnityEngine;
@@ -47,6 +47,7 @@ namespace Solnelix.LevelGenerationTool.Occlusion
                 // AddCuller rebuilds it from the current bounds instead of leaving stale cells.
                 Occlusion.RemoveCuller(culler);
                 Occlusion.AddCuller(culler);
+                Test();
                 lastPosition = body.position;
             }
         }
