@@ -93,7 +93,7 @@ namespace UnityEngine
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool activeInHierarchy
         {
-            get { return activeSelfFlag && !IsAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return ActiveBelowAsset(transform) && !IsAsset; }
         }
         internal bool IsAsset { get { return transform.root.gameObject.isAsset; } }
 

@@ -113,6 +113,11 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             List<Collider> colliders = Active();
+            // Each collider's body is looked up once, and the boxes of colliders that no body carries, which stay put through
+            // the step, are worked out once.
+            var carrier = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+            var fixedBoxes = colliders.Where(c => carrier[c] == null).ToDictionary(c => c, c => c.bounds);
+            System.Func<Collider, Bounds> box = c => fixedBoxes.TryGetValue(c, out Bounds b) ? b : c.bounds;
             foreach (Rigidbody body in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToList())
             {
                 var own = body.GetComponentsInChildren<Collider>().Where(c => c.enabled).ToList();
@@ -122,8 +127,11 @@ namespace UnityEngine
                     body.velocity += ((body.useGravity ? gravity : Vector3.zero) + body.force / body.mass) * dt;
                     body.transform.position += body.velocity * dt;
                     foreach (Collider mine in own.Where(c => !c.isTrigger))
+                    {
+                        Bounds a = mine.bounds;
                         foreach (Collider other in colliders)
-                            if (!other.isTrigger && !own.Contains(other) && other.attachedRigidbody != body && PushOut(body, mine, other)) hit[other] = mine;
+                            if (!other.isTrigger && !own.Contains(other) && carrier[other] != body && PushOut(body, a, box(other))) { hit[other] = mine; a = mine.bounds; }
+                    }
                     body.stillSteps = body.velocity.sqrMagnitude < body.sleepThreshold ? body.stillSteps + 1 : 0;
                 }
                 foreach (var pair in hit.Where(p => !body.contacts.Contains(p.Key)).ToList())
@@ -136,8 +144,11 @@ namespace UnityEngine
                 body.force = Vector3.zero;
                 var now = new HashSet<Collider>();
                 foreach (Collider mine in own)
+                {
+                    Bounds a = mine.bounds;
                     foreach (Collider other in colliders)
-                        if (!own.Contains(other) && (mine.isTrigger || other.isTrigger) && mine.bounds.Intersects(other.bounds)) now.Add(other);
+                        if (!own.Contains(other) && (mine.isTrigger || other.isTrigger) && a.Intersects(box(other))) now.Add(other);
+                }
                 foreach (Collider other in now.Where(c => !body.touching.Contains(c)).ToList()) Tell("OnTriggerEnter", body, own, other);
                 foreach (Collider other in body.touching.Where(c => !now.Contains(c)).ToList()) Tell("OnTriggerExit", body, own, other);
                 body.touching.Clear();
@@ -151,9 +162,8 @@ namespace UnityEngine
             if (other && body) body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
         }
 
-        static bool PushOut(Rigidbody body, Collider mine, Collider other)
+        static bool PushOut(Rigidbody body, Bounds a, Bounds b)
         {
-            Bounds a = mine.bounds, b = other.bounds;
             if (!a.Intersects(b)) return false;
             int axis = -1; float best = float.PositiveInfinity, sign = 0;
             for (int i = 0; i < 3; i++)
