@@ -1,6 +1,7 @@
 // Scene 1, the game level: the level generator and what it looks up, its painted region grid and its prefabs.
-// Room models are blank placeholders: a floor slab per storey, named so that Room.SpawnRoomModel gives it a collider.
+// Room models are blank placeholders: floor, ceiling and wall slabs, named so that Room.SpawnRoomModel gives each a collider.
 using System.Collections.Generic;
+using System.Linq;
 using Solnelix.LevelGenerationTool;
 using Solnelix.LevelGenerationTool.LevelSettings;
 using Solnelix.LevelGenerationTool.Regions;
@@ -117,7 +118,7 @@ namespace Example
             Set(room, "roomType", type);
             room.regionsCustomIDs = new List<int> { region };
             room.roomDoorData = new List<DoorData>(doors);
-            room.roomModels = new List<ModelData> { new ModelData { model = model ?? Model(name + "Model", grid), spawnChance = 1 } };
+            room.roomModels = new List<ModelData> { new ModelData { model = model ?? Model(name + "Model", grid, doors), spawnChance = 1 } };
             Engine.Asset(room.gameObject);
             return room;
         }
@@ -129,7 +130,7 @@ namespace Example
             {
                 // The end room's corridor and door, which the room power-up moves to the Highlight layer.
                 model = Make("Corridor1_End");
-                Slab("Floor", Make("Corridor1", model.transform).transform, grid);
+                Slabs(Make("Corridor1", model.transform).transform, grid, doors);
                 Make("door1", model.transform, new Vector3(5, 0, 0));
                 Engine.Asset(model);
             }
@@ -146,7 +147,10 @@ namespace Example
 
         static Room Shaft(string name, int region, StairStructure part, bool door)
         {
-            Room room = Piece(name, region, Vector3.one, RoomStructure.Room, door ? new[] { Door(0, 0, Orientation.Horizontal) } : new DoorData[0]);
+            DoorData[] doors = door ? new[] { Door(0, 0, Orientation.Horizontal) } : new DoorData[0];
+            // A shaft is open from bottom to top: only its bottom has a floor and only its top a ceiling.
+            GameObject model = Model(name + "Model", Vector3.one, doors, part == StairStructure.Bottom, part == StairStructure.Top);
+            Room room = Piece(name, region, Vector3.one, RoomStructure.Room, doors, model);
             Set(room, "stairsType", part);
             Set(room, "category", RoomCategory.Shaft);
             room.roomTags = new List<string> { RoomTags.Stairs.ToString() };
@@ -175,23 +179,43 @@ namespace Example
             return Engine.Asset(lever);
         }
 
-        /// <summary>A blank model: one floor slab per storey of the grid.</summary>
-        static GameObject Model(string name, Vector3 grid)
+        /// <summary>A blank model of a piece: its slabs (see Slabs).</summary>
+        static GameObject Model(string name, Vector3 grid, IList<DoorData> doors, bool floor = true, bool ceiling = true)
         {
             GameObject model = Make(name);
-            Slab("Floor", model.transform, grid);
+            Slabs(model.transform, grid, doors, floor, ceiling);
             return Engine.Asset(model);
         }
 
-        static void Slab(string name, Transform parent, Vector3 grid)
+        /// <summary>
+        /// Half a unit thick, inside the piece's cells: a floor and a ceiling on each storey, and a wall on each outer face
+        /// of a cell that has no door. Levers and spawn zones stand clear of them, a unit or more from each face.
+        /// </summary>
+        static void Slabs(Transform parent, Vector3 grid, IList<DoorData> doors, bool floor = true, bool ceiling = true)
         {
-            Vector3 size = Vector3.Scale(grid, Settings.CuboidDim);
+            Vector3 d = Settings.CuboidDim, size = Vector3.Scale(grid, d);
             for (int y = 0; y < grid.y; y++)
             {
-                GameObject slab = Make(name + (y > 0 ? y.ToString() : "") + "_COLLISION", parent, new Vector3(size.x / 2, y * Settings.CuboidDim.y + 0.25f, size.z / 2));
-                slab.AddComponent<MeshFilter>().sharedMesh = Mesh.Box(new Vector3(size.x, 0.5f, size.z));
-                slab.AddComponent<MeshRenderer>();
+                string storey = y > 0 ? y.ToString() : "";
+                float bottom = y * d.y;
+                if (floor) Slab("Floor" + storey, parent, new Vector3(size.x / 2, bottom + 0.25f, size.z / 2), new Vector3(size.x, 0.5f, size.z));
+                if (ceiling) Slab("Ceiling" + storey, parent, new Vector3(size.x / 2, bottom + d.y - 0.25f, size.z / 2), new Vector3(size.x, 0.5f, size.z));
+                for (int x = 0; x < grid.x; x++)
+                    foreach (int z in new[] { 0, (int)grid.z })
+                        if (!doors.Any(o => o.x == x && o.z == z && o.floor == y && o.initialOrientation == Orientation.Horizontal))
+                            Slab("Wall" + storey, parent, new Vector3((x + 0.5f) * d.x, bottom + d.y / 2, z == 0 ? 0.25f : size.z - 0.25f), new Vector3(d.x, d.y, 0.5f));
+                for (int z = 0; z < grid.z; z++)
+                    foreach (int x in new[] { 0, (int)grid.x })
+                        if (!doors.Any(o => o.x == x && o.z == z && o.floor == y && o.initialOrientation == Orientation.Vertical))
+                            Slab("Wall" + storey, parent, new Vector3(x == 0 ? 0.25f : size.x - 0.25f, bottom + d.y / 2, (z + 0.5f) * d.z), new Vector3(0.5f, d.y, d.z));
             }
+        }
+
+        static void Slab(string name, Transform parent, Vector3 centre, Vector3 size)
+        {
+            GameObject slab = Make(name + "_COLLISION", parent, centre);
+            slab.AddComponent<MeshFilter>().sharedMesh = Mesh.Box(size);
+            slab.AddComponent<MeshRenderer>();
         }
     }
 }

@@ -61,10 +61,18 @@ namespace Example
         static void Dump(Transform t, int depth)
         {
             var parts = t.GetComponents<Component>().Where(c => !(c is Transform))
-                .Select(c => c.GetType().Name + ((c as Behaviour)?.enabled == false || (c as Renderer)?.enabled == false ? " (off)" : ""));
+                .Select(c => c.GetType().Name + Detail(c) + ((c as Behaviour)?.enabled == false || (c as Renderer)?.enabled == false ? " (off)" : ""));
             Console.WriteLine(new string(' ', depth * 2) + t.name + " " + t.position + " [" + string.Join(", ", parts) + "]"
                 + (t.gameObject.activeSelf ? "" : " (inactive)"));
             foreach (Transform child in t) Dump(child, depth + 1);
+        }
+
+        // What a player sees or hears of a component: a text's words, a sound's volume and whether it plays.
+        static string Detail(Component c)
+        {
+            if (c is UnityEngine.UI.Text text) return " \"" + text.text + "\"";
+            if (c is AudioSource audio) return " (volume " + audio.volume.ToString(CultureInfo.InvariantCulture) + (audio.isPlaying ? ", playing)" : ", not playing)");
+            return "";
         }
     }
 }

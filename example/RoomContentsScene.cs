@@ -72,7 +72,7 @@ namespace Example
                     Set(Make("ConsoleProxy", t, new Vector3(5, 0.5f, 5)).AddComponent<PrefabProxy>(), "prefab", Prop("Console"));
                     Set(Make("PlantProxy", t, new Vector3(2, 0.5f, 8)).AddComponent<NRRPrefabProxy>(), "prefab", Prop("Plant"));
                     // A second model with its own lamp, not to be placed near a kept lamp of the general rooms.
-                    GameObject lampModel = Model("SpecialRoomLampModel", Vector3.one);
+                    GameObject lampModel = Model("SpecialRoomLampModel", Vector3.one, room.roomDoorData);
                     var lampModelSeparation = lampModel.AddComponent<SeparateObjects>();
                     Set(lampModelSeparation, "checkOnStart", false);
                     lampModelSeparation.ListIndices.Add(0);

@@ -77,6 +77,13 @@ namespace Game.Tests
             Assert.Equal(OrientTools.OrientToVector(target) * 9.81f, Physics.gravity);
             Assert.Equal(OrientTools.OrientToVector(target), player.TransformDirection(Vector3.down));
             Assert.Contains("pulled", lever.GetComponent<Animator>().triggers);
+            // The player lands on the wall of the lever's piece and stays there.
+            Host.Run("frames 30");
+            Vector3 landed = player.position;
+            Host.Run("frames 20");
+            Assert.Equal(landed, player.position);
+            Assert.True(Physics.Raycast(player.position, player.TransformDirection(Vector3.down), out RaycastHit wall, 1.6f));
+            Assert.Same(lever.transform.parent, wall.transform.parent.parent);
 
             player.position = GameObject.Find("EndRoom (0)").transform.TransformPoint(new Vector3(5, 5, 5));
             Host.Run("frames 2");
