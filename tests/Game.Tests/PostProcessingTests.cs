@@ -92,9 +92,10 @@ namespace Game.Tests
             Assert.False(Shell(Piece(node - Vector3.right * 3)).enabled);
         }
 
-        // A body that moves into the camera's cell is shown in the frame it enters, with no visibility update between.
+        // A body that moves from a hidden cell into a visible one, the cell behind the camera's, is shown there with no
+        // visibility update between.
         [Fact]
-        public void MovingBody_IsShownAsItEntersTheCameraCell()
+        public void MovingBody_IsShownAsItEntersAVisibleCell()
         {
             Vector3 node = StraightRun();
             LookFrom(Centre(node), Centre(node + Vector3.right));
@@ -104,9 +105,9 @@ namespace Game.Tests
             Assert.False(crate.enabled);
 
             level.crate.velocity = Vector3.right * 20;
-            Program.Run("frames 40");
+            Program.Run("frames 20");
             level.crate.velocity = Vector3.zero;
-            Assert.Same(Data(References.Cam.transform.position), Data(level.crate.position));
+            Assert.Same(Data(Centre(node - Vector3.right)), Data(level.crate.position));
             Assert.True(crate.enabled);
         }
 

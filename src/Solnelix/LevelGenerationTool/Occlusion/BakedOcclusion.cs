@@ -274,12 +274,14 @@ namespace Solnelix.LevelGenerationTool.Occlusion
 
 
                 current.Clear();
+                camVisiblityData.Datas.Clear();
                 current = RealtimeOcclusion2.Instance.Find(camVisiblityData.position, current);
-                // Add to current.
+                // Add to current, and record each cell as visible from the camera cell, where IsDataVisible looks.
                 size = current.Count;
                 for (int i = 0; i < size; i++)
                 {
                     tempVisData = current[i];
+                    camVisiblityData.AddToVisible(tempVisData);
 
                     foreach (LightCull2 cull in tempVisData.Lights)
                     {
