@@ -122,7 +122,7 @@ public class FeasibilityCheck : MonoBehaviour
         currentNode.PreviousNode = temp;
         nextRoomNode(currentNode, (int)currentNode.Node.y);
 
-        int failsafe = 0;
+        failsafe = 0;
         foreach (GWPathNode n in pathNodes)
         {
             Debug.LogWarning("expanded: " + n.Expanded);
@@ -149,8 +149,7 @@ public class FeasibilityCheck : MonoBehaviour
                 }
             }
 
-            // After 750 passes without reaching the end, the loop is left either way; the failsafe
-            // field only decides whether a warning is logged first.
+            // After 750 passes without reaching the end, a warning is logged and the loop is left.
             failsafe++;
 
             if (failsafe > 750)
@@ -171,21 +170,25 @@ public class FeasibilityCheck : MonoBehaviour
         // Traceback follows PreviousNode from the end node, marking and collecting each room. The
         // test comes after the step, so the node equal to the start room's first node is never
         // collected.
+        // Without the end room there is no end node to follow, so the route stays empty.
         int failsafe2 = 0;
-        do
+        if (foundEndRoom)
         {
-            placeTempCube(pathMethods.NodeToRoomObject(Tb_node.Node));
-             finalRooms.Add(pathMethods.NodeToRoomObject(Tb_node.Node));
-
-            Tb_node = Tb_node.PreviousNode;
-
-            ++failsafe2;
-            if (failsafe2 > 750)
+            do
             {
-                Debug.LogWarning("Failsafe in traceback reached, exiting loop");
-                break;
-            }
-        } while (Tb_node.Node != startRoom.RoomNodes[0]);
+                placeTempCube(pathMethods.NodeToRoomObject(Tb_node.Node));
+                 finalRooms.Add(pathMethods.NodeToRoomObject(Tb_node.Node));
+
+                Tb_node = Tb_node.PreviousNode;
+
+                ++failsafe2;
+                if (failsafe2 > 750)
+                {
+                    Debug.LogWarning("Failsafe in traceback reached, exiting loop");
+                    break;
+                }
+            } while (Tb_node.Node != startRoom.RoomNodes[0]);
+        }
 
         PathCubeParent.SetActive(false);
         finalRooms.Reverse();

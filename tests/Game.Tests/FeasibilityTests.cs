@@ -54,6 +54,25 @@ namespace Game.Tests
             Assert.True(cuts > 0);
         }
 
+        // A start room whose corridor leads nowhere: the search gives up without reaching the end room, and the
+        // check still finishes, with no route and its path cubes put away.
+        [Fact]
+        public void NoRouteToEndRoom_CheckFinishesWithoutRoute()
+        {
+            GameObject cubes = null;
+            PlayerTests.Bare(() =>
+            {
+                Transform rooms = new GameObject("RoomParent").transform;
+                Piece("StartRoom (0)", RoomStructure.Room, new Vector3(5, 0, 6), 0).transform.parent = rooms;
+                Piece("EndRoom (0)", RoomStructure.Room, new Vector3(20, 0, 20), 0).transform.parent = rooms;
+                Piece("Corridor", RoomStructure.Corridor, new Vector3(5, 0, 5), 0, ConnectorType.Straight).transform.parent = new GameObject("CorridorParent").transform;
+                cubes = new GameObject("PathCubeParent");
+                new GameObject("FeasibilityCheck").AddComponent<FeasibilityCheck>().doPathfinding = true;
+            });
+            Assert.False(cubes.activeSelf);
+            Assert.Equal(0, cubes.transform.childCount);
+        }
+
         // Each corridor shape opens onto the cells its doors face, turned with the piece.
         [Theory]
         [InlineData(ConnectorType.Straight, 0f, "(5.0, 0.0, 4.0) (5.0, 0.0, 6.0)")]
