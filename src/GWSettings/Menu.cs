@@ -49,6 +49,10 @@ namespace GWSettings
         public float slideTransitionTime;
         private float timeVar;
         /// <summary>
+        /// The frame whose time timeVar last counted, since OnGUI runs several times per frame.
+        /// </summary>
+        private int timeVarFrame;
+        /// <summary>
         /// Set once Escape is handled, since OnGUI runs several times per frame and GetKeyDown
         /// stays true for all of them; it limits each press to one step back.
         /// </summary>
@@ -190,7 +194,11 @@ namespace GWSettings
                     break;
                 case (state.Credits):
                     //CODE FOR DISPLAYING SLIDES
-                    timeVar += Time.deltaTime;
+                    if (timeVarFrame != Time.frameCount)//Counting each frame's time once
+                    {
+                        timeVar += Time.deltaTime;
+                        timeVarFrame = Time.frameCount;
+                    }
                     // Advances one slide per slideTransitionTime seconds, wrapping after the
                     // ninth.
                     if (timeVar > slideTransitionTime)

@@ -72,6 +72,23 @@ namespace Game.Tests
             Assert.Equal(new[] { state.Menu }, menu.stateStack.ToArray());
         }
 
+        // Unity runs OnGUI more than once a frame (layout, then repaint); the credits slides still change once per
+        // slideTransitionTime (3 s): after 4 s, the second slide shows.
+        [Fact]
+        public void CreditsSlides_ChangeOncePerTransitionTime_WhenOnGUIRunsTwiceAFrame()
+        {
+            Menu menu = StartMenu();
+            Click(Drawn("Credits"));
+            var onGUI = typeof(Menu).GetMethod("OnGUI", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            for (int i = 0; i < 200; i++)
+            {
+                Host.Run("frames 1");
+                onGUI.Invoke(menu, null);
+            }
+            Host.Run("frames 1");
+            Assert.Equal("Slide2", GUI.drawn.Single(w => w.kind == "Texture").text);
+        }
+
         // An unchecked toggle forces its volume to zero whatever the slider holds; checking it again restores it.
         [Fact]
         public void VolumeToggleOff_ForcesZero()
