@@ -173,22 +173,20 @@ public class FeasibilityCheck : MonoBehaviour
         // Without the end room there is no end node to follow, so the route stays empty.
         int failsafe2 = 0;
         if (foundEndRoom)
+        do
         {
-            do
+            placeTempCube(pathMethods.NodeToRoomObject(Tb_node.Node));
+             finalRooms.Add(pathMethods.NodeToRoomObject(Tb_node.Node));
+
+            Tb_node = Tb_node.PreviousNode;
+
+            ++failsafe2;
+            if (failsafe2 > 750)
             {
-                placeTempCube(pathMethods.NodeToRoomObject(Tb_node.Node));
-                 finalRooms.Add(pathMethods.NodeToRoomObject(Tb_node.Node));
-
-                Tb_node = Tb_node.PreviousNode;
-
-                ++failsafe2;
-                if (failsafe2 > 750)
-                {
-                    Debug.LogWarning("Failsafe in traceback reached, exiting loop");
-                    break;
-                }
-            } while (Tb_node.Node != startRoom.RoomNodes[0]);
-        }
+                Debug.LogWarning("Failsafe in traceback reached, exiting loop");
+                break;
+            }
+        } while (Tb_node.Node != startRoom.RoomNodes[0]);
 
         PathCubeParent.SetActive(false);
         finalRooms.Reverse();
