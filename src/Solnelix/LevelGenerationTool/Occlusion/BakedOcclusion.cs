@@ -308,8 +308,7 @@ namespace Solnelix.LevelGenerationTool.Occlusion
                 if (camData != null)
                 {
                     _pos = MathHelper.RoundToNearest(_pos, resolution);
-                    VisibilityData vData = null;
-                    this.occlusionData.TryGetValue(_pos, out vData);
+                    VisibilityData vData = GetData(_pos);
                     if (!camData.IsDataVisible(vData))
                     {
                         camData.AddToVisible(vData);

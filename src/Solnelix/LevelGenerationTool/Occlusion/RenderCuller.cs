@@ -92,12 +92,18 @@ namespace Solnelix.LevelGenerationTool.Occlusion
 
         public void Show()
         {
-            this.rend.enabled = true;
+            if (this.rend != null)
+            {
+                this.rend.enabled = true;
+            }
         }
 
         public void Hide()
         {
-            this.rend.enabled = false;
+            if (this.rend != null)
+            {
+                this.rend.enabled = false;
+            }
         }
 
         public void OnCulled()

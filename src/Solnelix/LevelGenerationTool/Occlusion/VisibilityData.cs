@@ -228,7 +228,7 @@ namespace Solnelix.LevelGenerationTool.Occlusion {
 	    // If a square has been found which doesn't have a Data for it, it's probably outside the bounds and should be considered a blocker
 	    public void CalculateSides() {
 		    for (int x = 0; x < 6; ++x) {
-			    Vector3 direction = (position + (CanSeeToDirection(x) * (x < 2 ? LevelSettings.Settings.CuboidDim.y : LevelSettings.Settings.CuboidDim.x)));
+			    Vector3 direction = (position + (CanSeeToDirection(x) * (x < 2 ? LevelSettings.Settings.CuboidDim.y : x < 4 ? LevelSettings.Settings.CuboidDim.x : LevelSettings.Settings.CuboidDim.z)));
 			    Vector3 nextNode = MathHelper.RoundToNearest(direction, LevelSettings.Settings.CuboidDim);
 			    VisibilityData data = Occlusion.GetData(nextNode);
 			    sides.Add(data);
