@@ -88,8 +88,9 @@ namespace Solnelix.LevelGenerationTool.Lighting
 			}
 			else
 			{
-				// else, make the offMaterial the object's material
-				offMaterial = render.material;
+				// else, make the offMaterial a copy of the object's material, so the off shader
+				// leaves the onMaterial's alone
+				offMaterial = new Material(render.material);
 				// finally, set its shader to the off shader
 				offMaterial.shader = OffShader;
 			}

@@ -280,6 +280,11 @@ namespace Solnelix.LevelGenerationTool.Lighting
             get { return ((isPowered && !reversePower || !isPowered && reversePower) && (switchOn || switchType == SwitchType.None)) || isPowered && reversePower && !switchOn; }
             set
             {
+                // the switch is turned to whichever side gives the asked state
+                if (value != On)
+                {
+                    switchOn = !switchOn;
+                }
                 if (lightCuller != null)
                 {
                     lightCuller.On = value;
