@@ -152,6 +152,23 @@ namespace Game.Tests
             Assert.Equal(LightShadows.None, lamp.shadows);
         }
 
+        // A light with no script that sets its intensity gets its own back after each render, not the dimmed one it was deployed with.
+        [Fact]
+        public void LightCulling_GivesAPlainLightItsOwnIntensityBack()
+        {
+            Light lamp = Rooms("GeneralRoom")[0].RoomLights[0].GetComponent<Light>();
+            Vector3 under = lamp.transform.position + Vector3.down * 3;
+            LookFrom(under, under + Vector3.forward);
+            Light plain = Scenes.Make("PlainLight", null, under).AddComponent<Light>();
+            plain.range = 5f;
+            plain.intensity = 2f;
+            LightCulling2.Instance.OnGenerationComplete().MoveNext();
+            BakedOcclusion.Instance.forceUpdate = true;
+            Program.Run("frames 2");
+            Assert.True(plain.enabled);
+            Assert.Equal(2f, plain.intensity);
+        }
+
         [Fact]
         public void GenericLights_ComeOnAfterGeneration_ByTheirType()
         {
@@ -170,6 +187,31 @@ namespace Game.Tests
                 seen.Add(flicker.intensity);
             }
             Assert.True(seen.Count > 1);
+        }
+
+        // A lamp on a switch, which starts off, is turned on and off again by toggling it.
+        [Fact]
+        public void GenericLight_TogglesOnItsSwitch()
+        {
+            GenericLight lamp = Object.FindObjectsOfType<GenericLight>().First(l => l.ActualLightType == GenericLight.LightTypes.Normal);
+            Light light = lamp.GetComponent<Light>();
+            lamp.switchType = GenericLight.SwitchType.Generic;
+            try
+            {
+                lamp.UpdateLight();
+                Assert.False(lamp.On);
+                lamp.OnToggle();
+                Assert.True(lamp.On);
+                Assert.Equal(1.2f, light.intensity);
+                lamp.OnToggle();
+                Assert.False(lamp.On);
+                Assert.Equal(0f, light.intensity);
+            }
+            finally
+            {
+                lamp.switchType = GenericLight.SwitchType.None;
+                lamp.UpdateLight();
+            }
         }
 
         [Fact]
@@ -200,6 +242,11 @@ namespace Game.Tests
                 Assert.DoesNotContain(target, RealtimeOcclusion2.Instance.Find(at, new List<VisibilityData>()));
             }
             finally { for (int i = 0; i < cells.Length; i++) cells[i].connectedNodesUDLRFB = kept[i]; }
+
+            // From a point outside the grid nothing is seen, and the camera cell stays.
+            VisibilityData cam = BakedOcclusion.Instance.CamData;
+            Assert.Empty(RealtimeOcclusion2.Instance.Find(Settings.ShipPos - Settings.CuboidDim * 2, new List<VisibilityData>()));
+            Assert.Same(cam, BakedOcclusion.Instance.CamData);
         }
 
         [Fact]
@@ -232,6 +279,44 @@ namespace Game.Tests
                 Assert.Equal(new Color(on.r * 0.5f, on.g * 0.5f, on.b * 0.5f, on.a), block.GetColor("_Color"));
             }
             finally { bulb.SetFromIntensity(1f); }
+        }
+    }
+
+    // Post-processing parts in a scene of their own, with no level.
+    public class PostProcessingPartsTests
+    {
+        // A bulb given neither material lights with the on shader and darkens with the off one.
+        [Fact]
+        public void Bulb_WithNoMaterialsAssigned_GlowsWhenOn()
+        {
+            BulbShader bulb = null;
+            PlayerTests.Bare(() =>
+            {
+                GameObject lamp = new GameObject("Lamp");
+                lamp.AddComponent<MeshFilter>().sharedMesh = Mesh.Box(Vector3.one);
+                bulb = lamp.AddComponent<BulbShader>();
+                bulb.render = lamp.AddComponent<MeshRenderer>();
+            });
+            bulb.SetFromIntensity(1f);
+            Assert.Equal("Self-Illumin/Diffuse", bulb.render.sharedMaterial.shader.name);
+            bulb.SetFromIntensity(0f);
+            Assert.Equal("Diffuse", bulb.render.sharedMaterial.shader.name);
+        }
+
+        // With no baked occlusion in the scene, a culler that lands in no cell leaves its renderer shown.
+        [Fact]
+        public void Culler_WithNoOcclusion_LeavesItsRendererShown()
+        {
+            Renderer rend = null;
+            PlayerTests.Bare(() =>
+            {
+                GameObject box = new GameObject("Box");
+                box.AddComponent<MeshFilter>().sharedMesh = Mesh.Box(Vector3.one);
+                rend = box.AddComponent<MeshRenderer>();
+                box.AddComponent<RenderCuller>();
+            });
+            Program.Run("frames 2");
+            Assert.True(rend.enabled);
         }
     }
 }

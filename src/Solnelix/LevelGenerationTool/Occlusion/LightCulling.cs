@@ -20,8 +20,8 @@ namespace Solnelix.LevelGenerationTool.Occlusion
         public Light theLight;
         public LightShadows shadowType;
         /// <summary>
-        /// Intensity saved at deploy and again in each UpdateShadowIntensity; Reset writes it back
-        /// after rendering.
+        /// Intensity saved at deploy and again in each UpdateShadowIntensity unless the light still
+        /// holds the dimmed far state DeployLight left; Reset writes it back after rendering.
         /// </summary>
         public float tempIntensity;
         /// <summary>
@@ -155,8 +155,12 @@ namespace Solnelix.LevelGenerationTool.Occlusion
                 testedFrame = Time.frameCount;
 
                 // Capturing the intensity each frame picks up changes other scripts made since the
-                // last render and gives Reset the value to restore.
-                tempIntensity = theLight.intensity;
+                // last render and gives Reset the value to restore; a light still at the dimmed far
+                // state DeployLight left keeps the value saved there.
+                if (theLight.intensity != tempIntensity * culling2.reducedIntensity)
+                {
+                    tempIntensity = theLight.intensity;
+                }
                 // Lights at zero intensity are skipped, keeping their shadow settings and cached
                 // position as they were.
                 if (theLight.intensity != 0)

@@ -29,15 +29,18 @@ namespace Solnelix.LevelGenerationTool.Occlusion
 
         private void OnGenerationComplete()
         {
-            BakedOcclusion.Instance.AddCuller(culler);
-            Culler.OnCulled();
+            if (BakedOcclusion.Instance != null)
+            {
+                BakedOcclusion.Instance.AddCuller(culler);
+                Culler.OnCulled();
+            }
         }
 
         private void Update()
         {
             // lastPosition starts at zero, so the first awake frame away from the origin
             // re-registers the culler too.
-            if (!body.IsSleeping() && lastPosition != body.position)
+            if (Occlusion != null && !body.IsSleeping() && lastPosition != body.position)
             {
                 if (Vector3.Distance(lastPosition, body.position) > 1f)
                 {

@@ -95,9 +95,6 @@ namespace Solnelix.LevelGenerationTool.Occlusion
             seenData = _seenData;
             saveCamData = Occlusion.CamData;
             startData = Occlusion.GetData(Solnelix.LevelGenerationTool.Helper.MathHelper.RoundToNearest(_point, LevelSettings.Settings.CuboidDim));
-            startData.reasonRays.Clear();
-            startData.searchID = searchID;
-            startPos = startData.position;
             sqrFarClip = playerCamera.farClipPlane * playerCamera.farClipPlane;
             expands = 0;
 
@@ -109,6 +106,9 @@ namespace Solnelix.LevelGenerationTool.Occlusion
             defaultID = VisibilityData.RoundToID(cullCam.transform.forward);
             if (startData != null)
             {
+                startData.reasonRays.Clear();
+                startData.searchID = searchID;
+                startPos = startData.position;
                 // The camera cell and its six neighbours are reported visible without any frustum
                 // or distance test.
                 seenData.Add(startData);

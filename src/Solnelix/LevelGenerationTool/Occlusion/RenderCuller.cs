@@ -65,7 +65,10 @@ namespace Solnelix.LevelGenerationTool.Occlusion
             // cells yet.
             if (assignedTo.Count == 0)
             {
-                Occlusion.RemoveCuller(this);
+                if (Occlusion != null)
+                {
+                    Occlusion.RemoveCuller(this);
+                }
                 OnUnculled();
             }
         }
