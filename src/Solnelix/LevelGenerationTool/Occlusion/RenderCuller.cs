@@ -65,7 +65,10 @@ namespace Solnelix.LevelGenerationTool.Occlusion
             // cells yet.
             if (assignedTo.Count == 0)
             {
-                Occlusion.RemoveCuller(this);
+                if (Occlusion != null)
+                {
+                    Occlusion.RemoveCuller(this);
+                }
                 OnUnculled();
             }
         }
@@ -92,12 +95,18 @@ namespace Solnelix.LevelGenerationTool.Occlusion
 
         public void Show()
         {
-            this.rend.enabled = true;
+            if (this.rend != null)
+            {
+                this.rend.enabled = true;
+            }
         }
 
         public void Hide()
         {
-            this.rend.enabled = false;
+            if (this.rend != null)
+            {
+                this.rend.enabled = false;
+            }
         }
 
         public void OnCulled()
