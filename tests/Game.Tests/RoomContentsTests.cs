@@ -39,7 +39,7 @@ public class RoomContentsTests
         {
             Assert.InRange(Kids(room, "Box_GeneralRoom(Clone)").Count, 1, 4);
             Assert.InRange(Kids(room, "Barrel_").Count, 0, 1);
-            Assert.True(room.GetComponent<Room>().HasLever);
+            Assert.False(room.GetComponent<Room>().HasLever); // no lever among them
         }
         Transform start = Rooms("StartRoom").Single(); // on RoomInitialised, once placed
         Transform lever = start.Find("Lever_StartRoom (0)");
@@ -292,6 +292,23 @@ public class RoomContentsTests
         Assert.Equal((2, 6), (Count("A"), Count("A") + Count("B") + Count("C")));
         Assert.InRange(Count("B"), 0, 1);
         Assert.Equal(new[] { 1f, 9f }, Kids(shelf.transform, "D_").Select(d => d.position.x).OrderBy(x => x));
+    }
+
+    // A zone at the spawner's origin spawns there, a set scale holds on a unit prefab, and a second call spawns a capped item again.
+    [Fact]
+    public void SpawnPrefabs_SpawnsAtTheOriginToScaleOnEveryCall()
+    {
+        GameObject shelf = Off("Rack");
+        shelf.AddComponent<Room>();
+        var origin = new ItemCollection { generalItemSettings = new(), settings = new() };
+        origin.spawnZones.Add(new ItemSpawnZone { zoneType = SpawnZoneType.Point });
+        origin.items.Add(Item("E", new() { forceScale = true, minScale = new Vector3(2, 2, 2), forceMaxSpawnCount = true, maxSpawnCount = 1 }));
+        var spawner = shelf.AddComponent<SpawnPrefabs>();
+        spawner.itemCollections = new List<ItemCollection> { origin };
+        spawner.SpawnItems();
+        spawner.SpawnItems();
+        Assert.Equal(2, Kids(shelf.transform, "E_").Count);
+        Assert.All(Kids(shelf.transform, "E_"), e => Assert.Equal((Vector3.zero, new Vector3(2, 2, 2)), (e.position, e.localScale)));
     }
 
     [Theory]

@@ -49,10 +49,16 @@ namespace Solnelix.LevelGenerationTool.Items
 		static GameObject newObject;
 
 		/// <summary>
-		/// Overwritten by every SetUpNewObject call: it holds the object just spawned if that
-		/// object is tagged Lever, and null otherwise.
+		/// Set by each SetUpNewObject call that spawns an object tagged Lever: it holds the last
+		/// lever spawned.
 		/// </summary>
 		static GameObject leverObject;
+
+		/// <summary>
+		/// What GetSpawnPosition returns when it finds no point: not a position, so a point at this
+		/// object's origin still spawns.
+		/// </summary>
+		static readonly Vector3 noSpawnPosition = new Vector3(float.NaN, float.NaN, float.NaN);
 
 		/// <summary>
 		/// Enable or when the room has entered.
@@ -111,6 +117,11 @@ namespace Solnelix.LevelGenerationTool.Items
 			}
 			// make a new value
 			separation = new List<ItemSpawnRadius>();
+			// and count every item's spawns from none again
+			foreach (ItemCollection itemCollection in itemCollections)
+			{
+				foreach (SpawnItem item in itemCollection.items) { item.itemSettings.spawnCount = 0; }
+			}
 
 
 			// update priority if needed
@@ -272,11 +283,11 @@ namespace Solnelix.LevelGenerationTool.Items
 		public Vector3 GetSpawnPosition(ItemCollection _collection, SpawnItem _item)
 		{
 			// first check that there aren0t 0 spawnZones
-			if (_collection.spawnZones.Count == 0) { return Vector3.zero; }
+			if (_collection.spawnZones.Count == 0) { return noSpawnPosition; }
 
 			// Each pass picks a zone, fits the helper to it and samples a point. With
 			// separateItems set, a point within the combined radii of a recorded spawn costs one
-			// timeout step. Once the timeout is below 0 the next pass returns Vector3.zero. With
+			// timeout step. Once the timeout is below 0 the next pass returns noSpawnPosition. With
 			// itemTimeout 3, failures at 3, 2, 1 and 0 leave -1, and the fifth pass gives up.
 			bool found = false;
 			// set up searching vars
@@ -362,7 +373,7 @@ namespace Solnelix.LevelGenerationTool.Items
 					// nullify the return
 					if (timeout < 0)
 					{
-						returnPos = Vector3.zero;
+						returnPos = noSpawnPosition;
 					}
 				}
 				// collided, try again until the timeout runs out
@@ -467,12 +478,11 @@ namespace Solnelix.LevelGenerationTool.Items
 		{
 			// preset my values
 			Vector3 returnScale = _item.prefab.transform.localScale;
-			// A position of exactly Vector3.zero spawns nothing: GetSpawnPosition, which picks the
-			// zone MyGetSpawnPosition reads, found no point clear of earlier spawns, or the offset
-			// and zone position happen to cancel out.
-			Vector3 returnPos = GetSpawnPosition(_collection, _item) == Vector3.zero ? Vector3.zero : MyGetSpawnPosition(_collection, _item);
+			// noSpawnPosition spawns nothing: GetSpawnPosition, which picks the zone
+			// MyGetSpawnPosition reads, found no zone or no point clear of earlier spawns.
+			Vector3 returnPos = float.IsNaN(GetSpawnPosition(_collection, _item).x) ? noSpawnPosition : MyGetSpawnPosition(_collection, _item);
 			// quit before anything if this number is invalid
-			if (returnPos == Vector3.zero) { return; }
+			if (float.IsNaN(returnPos.x)) { return; }
 
 			// evaluate for item specific
 			if (_item.itemSettings.forceScale == true)
@@ -516,10 +526,10 @@ namespace Solnelix.LevelGenerationTool.Items
 			}
 
 			// TransformPoint turns the local position into world space, including this object's
-			// scale; the rotation adds this object's Euler angles before converting.
+			// scale; the rotation is turned by this object's rotation.
 			Vector3 spawnRot = GetSpawnRotation(_collection, _item);
 			// actually instantiate it
-			newObject = Instantiate(_newObject, transform.TransformPoint(returnPos), Quaternion.Euler(spawnRot + transform.rotation.eulerAngles)) as GameObject;
+			newObject = Instantiate(_newObject, transform.TransformPoint(returnPos), transform.rotation * Quaternion.Euler(spawnRot)) as GameObject;
 
 			// finally set the name of it (by removing the 'clone' from the end and adding the name of the collection)
 			string oldName = newObject.name.Substring(0, newObject.name.Length - 7);
@@ -529,10 +539,10 @@ namespace Solnelix.LevelGenerationTool.Items
 			newObject.name = oldName + "_" + gameObject.name;
 
 			// mark the room as having a lever unless this is an empty object
-			if (newObject.name.Contains("Empty") == false)
+			if (newObject.name.Contains("Empty") == false && newObject.tag == "Lever")
 			{
-				// Needs a Room component on this GameObject; any spawned name without "Empty" sets
-				// HasLever.
+				// Needs a Room component on this GameObject; a spawned object tagged Lever whose
+				// name lacks "Empty" sets HasLever.
 				GetComponent<Room>().HasLever = true;
 			}
 
@@ -576,10 +586,9 @@ namespace Solnelix.LevelGenerationTool.Items
 			}
 
 			// checker to see if anything has been changed...
-			if (newObject.transform.localScale != Vector3.one)
+			if (newObject.transform.localScale != returnScale)
 			{
-				// returnScale is applied only when the new object's scale differs from exactly
-				// (1,1,1).
+				// returnScale is applied whenever it differs from the new object's scale.
 				newObject.transform.localScale = returnScale;
 			}
 
@@ -587,10 +596,6 @@ namespace Solnelix.LevelGenerationTool.Items
 			if (newObject.tag == "Lever")
 			{
 				leverObject = newObject;
-			}
-			else
-			{
-				leverObject = null;
 			}
 		}
 
@@ -712,8 +717,8 @@ namespace Solnelix.LevelGenerationTool.Items
 		/// <value>The get spawned object.</value>
 		public GameObject GetSpawnedObject { get { return newObject; } }
 		/// <summary>
-		/// Both getters read static fields, so they reflect the last object spawned by any
-		/// instance.
+		/// Both getters read static fields, so they reflect the last object, and the last lever,
+		/// spawned by any instance.
 		/// </summary>
 		public GameObject GetLeverObject { get { return leverObject; } }
 	}
