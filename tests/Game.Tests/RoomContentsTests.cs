@@ -311,6 +311,15 @@ public class RoomContentsTests
         Assert.All(Kids(shelf.transform, "E_"), e => Assert.Equal((Vector3.zero, new Vector3(2, 2, 2)), (e.position, e.localScale)));
     }
 
+    [Fact]
+    public void SpawnItem_PrefabBoundsReadTheRootsMesh()
+    {
+        var item = new SpawnItem { prefab = Engine.Asset(Part(new Vector3(1, 2, 3), new Vector3(2, 2, 2), new Material()).gameObject) };
+        item.DeterminePrefabBounds();
+        Near(new Vector3(1, 2, 3), item.prefabBounds.center);
+        Near(new Vector3(2, 2, 2), item.prefabBounds.size);
+    }
+
     [Theory]
     [InlineData(Cat.Medium, Cat.Large, true, 1, 1050f)] // fits, region under its cap, the preferred region
     [InlineData(Cat.Small, Cat.Any, false, 2, 700f)]    // fits loosely, region at its cap, not preferred

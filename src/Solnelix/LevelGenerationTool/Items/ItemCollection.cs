@@ -3,7 +3,7 @@
  * zones. It holds shared defaults for position, rotation and scale ranges, per-collection counts
  * and priority, per-item overrides, and the zones themselves. Two pieces of logic live here:
  * building a zone's box from its local position and scale, and estimating a prefab's bounding box
- * from its child meshes. Unity stores the public fields of the [Serializable] classes and shows
+ * from its meshes. Unity stores the public fields of the [Serializable] classes and shows
  * them in the inspector.
  */
 using System;
@@ -148,18 +148,15 @@ namespace Solnelix.LevelGenerationTool.Items
 
             List<Bounds> _bounds = new List<Bounds>();
 
-            // Only direct children that have a MeshRenderer are counted. The prefab root's own
-            // renderer and deeper descendants are not read.
-            for (int i = 0; i < prefab.transform.childCount; i++)
+            // Every MeshRenderer of the prefab is counted: the root's own, its children's and
+            // deeper descendants'.
+            foreach (MeshRenderer _renderer in prefab.GetComponentsInChildren<MeshRenderer>(true))
             {
-                if (prefab.transform.GetChild(i).GetComponent<MeshRenderer>())
-                {
-                    _bounds.Add(prefab.transform.GetChild(i).GetComponent<MeshRenderer>().bounds);
-                    // Renderer bounds are world-space boxes, and the centre of the result is the
-                    // plain average of the children's centres.
-                    _prefabCenter += _bounds[_bounds.Count - 1].center;
-                    _meshCount++;
-                }
+                _bounds.Add(_renderer.bounds);
+                // Renderer bounds are world-space boxes, and the centre of the result is the
+                // plain average of the renderers' centres.
+                _prefabCenter += _bounds[_bounds.Count - 1].center;
+                _meshCount++;
             }
             _prefabCenter /= _meshCount;
 
