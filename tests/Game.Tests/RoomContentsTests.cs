@@ -338,6 +338,21 @@ public class RoomContentsTests
         else Assert.InRange(score, expected - 0.3f, expected + 0.7f);
     }
 
+    // With key items in the scene, an empty slot in the list is passed over, and an item listed for one region only is placed.
+    [Fact]
+    public void KeyItemSystem_PlacesAnItemOfOneRegionPastAnEmptySlot()
+    {
+        Level();
+        var fuse = Engine.Asset(new GameObject("Fuse")).AddComponent<KeyItem>();
+        (fuse.priority, fuse.minCount, fuse.maxCount, fuse.category) = (0, 1, 1, Cat.Any);
+        fuse.keyItemRegionSpawnInfo.Add(new KeyItem.ItemRegionSpawnInfo { regionName = PrimaryRegionType.None, maxSpawnCount = 1 });
+        var system = Off("FuseSystem").AddComponent<KeyItemSystem>();
+        system.keyItems = new List<KeyItem> { null, fuse };
+        system.OnGenerationComplete().MoveNext();
+        Program.Run("frames 1"); // the used placeholder goes
+        Assert.Single(Object.FindObjectsOfType<KeyItem>(), k => k.name == "Fuse Key Item: (0)");
+    }
+
     // A kept object blocks the cells |dx| + |dz| <= distance around it, on its own floor only.
     [Theory]
     [InlineData(7, 0, 5, true)]

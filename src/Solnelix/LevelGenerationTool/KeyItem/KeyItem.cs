@@ -240,7 +240,8 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 		bool IsValidRegion(KeyItem _item, Dictionary<PrimaryRegionType, Dictionary<string, int>> _counts, Dictionary<PrimaryRegionType, Dictionary<string, int>> _maxes)
 		{
 			// Expects both dictionaries to hold this item under this region. SetUpLists adds these
-			// entries only for regions listed in the item's keyItemRegionSpawnInfo.
+			// entries for every region, with cap 0 where the item's keyItemRegionSpawnInfo does
+			// not list it.
 			if (_counts[primaryRegion][_item.name] < _maxes[primaryRegion][_item.name])
 			{
 				return true;
@@ -347,8 +348,8 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 				{
 					// Spawned items carry their template's name, so a name that contains it counts
 					// toward that template. The break credits each existing item to the first
-					// matching template only.
-					if (existingItem.name.Contains(actualItem.name))
+					// matching template only; an empty template slot has no copy.
+					if (actualItem != null && existingItem.name.Contains(actualItem.name))
 					{
 						actualItem.IncrementCount();
 
@@ -538,8 +539,9 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 			for (int i = 0; i < regions.Length; i++)
 			{
 				// Every enum region gets a count dictionary and a cap dictionary. An item is
-				// entered, with count 0, only in regions listed in its keyItemRegionSpawnInfo. If
-				// a region is listed twice, it keeps its first cap.
+				// entered, with count 0, in every region: with the cap listed in its
+				// keyItemRegionSpawnInfo, or cap 0 where it is not listed. If a region is listed
+				// twice, it keeps its first cap.
 				itemCounts.Add(regions[i], new Dictionary<string, int>());
 				maxes.Add(regions[i], new Dictionary<string, int>());
 			}
@@ -564,6 +566,15 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 						{
 							maxes[regionName].Add(itemName, maxSpawnCount);
 							itemCounts[regionName].Add(itemName, 0);
+						}
+					}
+
+					for (int j = 0; j < regions.Length; j++)
+					{
+						if (!maxes[regions[j]].ContainsKey(keyItems[i].name))
+						{
+							maxes[regions[j]].Add(keyItems[i].name, 0);
+							itemCounts[regions[j]].Add(keyItems[i].name, 0);
 						}
 					}
 				}
