@@ -39,7 +39,7 @@ public class RoomContentsTests
         {
             Assert.InRange(Kids(room, "Box_GeneralRoom(Clone)").Count, 1, 4);
             Assert.InRange(Kids(room, "Barrel_").Count, 0, 1);
-            Assert.True(room.GetComponent<Room>().HasLever);
+            Assert.False(room.GetComponent<Room>().HasLever); // no lever among them
         }
         Transform start = Rooms("StartRoom").Single(); // on RoomInitialised, once placed
         Transform lever = start.Find("Lever_StartRoom (0)");
@@ -294,6 +294,32 @@ public class RoomContentsTests
         Assert.Equal(new[] { 1f, 9f }, Kids(shelf.transform, "D_").Select(d => d.position.x).OrderBy(x => x));
     }
 
+    // A zone at the spawner's origin spawns there, a set scale holds on a unit prefab, and a second call spawns a capped item again.
+    [Fact]
+    public void SpawnPrefabs_SpawnsAtTheOriginToScaleOnEveryCall()
+    {
+        GameObject shelf = Off("Rack");
+        shelf.AddComponent<Room>();
+        var origin = new ItemCollection { generalItemSettings = new(), settings = new() };
+        origin.spawnZones.Add(new ItemSpawnZone { zoneType = SpawnZoneType.Point });
+        origin.items.Add(Item("E", new() { forceScale = true, minScale = new Vector3(2, 2, 2), forceMaxSpawnCount = true, maxSpawnCount = 1 }));
+        var spawner = shelf.AddComponent<SpawnPrefabs>();
+        spawner.itemCollections = new List<ItemCollection> { origin };
+        spawner.SpawnItems();
+        spawner.SpawnItems();
+        Assert.Equal(2, Kids(shelf.transform, "E_").Count);
+        Assert.All(Kids(shelf.transform, "E_"), e => Assert.Equal((Vector3.zero, new Vector3(2, 2, 2)), (e.position, e.localScale)));
+    }
+
+    [Fact]
+    public void SpawnItem_PrefabBoundsReadTheRootsMesh()
+    {
+        var item = new SpawnItem { prefab = Engine.Asset(Part(new Vector3(1, 2, 3), new Vector3(2, 2, 2), new Material()).gameObject) };
+        item.DeterminePrefabBounds();
+        Near(new Vector3(1, 2, 3), item.prefabBounds.center);
+        Near(new Vector3(2, 2, 2), item.prefabBounds.size);
+    }
+
     [Theory]
     [InlineData(Cat.Medium, Cat.Large, true, 1, 1050f)] // fits, region under its cap, the preferred region
     [InlineData(Cat.Small, Cat.Any, false, 2, 700f)]    // fits loosely, region at its cap, not preferred
@@ -310,6 +336,21 @@ public class RoomContentsTests
         float score = holder.CalculateSuitability(preferred ? PrimaryRegionType.None : PrimaryRegionType.Standard, key, Table(placed), Table(2));
         if (expected < 0) Assert.Equal(-1f, score);
         else Assert.InRange(score, expected - 0.3f, expected + 0.7f);
+    }
+
+    // With key items in the scene, an empty slot in the list is passed over, and an item listed for one region only is placed.
+    [Fact]
+    public void KeyItemSystem_PlacesAnItemOfOneRegionPastAnEmptySlot()
+    {
+        Level();
+        var fuse = Engine.Asset(new GameObject("Fuse")).AddComponent<KeyItem>();
+        (fuse.priority, fuse.minCount, fuse.maxCount, fuse.category) = (0, 1, 1, Cat.Any);
+        fuse.keyItemRegionSpawnInfo.Add(new KeyItem.ItemRegionSpawnInfo { regionName = PrimaryRegionType.None, maxSpawnCount = 1 });
+        var system = Off("FuseSystem").AddComponent<KeyItemSystem>();
+        system.keyItems = new List<KeyItem> { null, fuse };
+        system.OnGenerationComplete().MoveNext();
+        Program.Run("frames 1"); // the used placeholder goes
+        Assert.Single(Object.FindObjectsOfType<KeyItem>(), k => k.name == "Fuse Key Item: (0)");
     }
 
     // A kept object blocks the cells |dx| + |dz| <= distance around it, on its own floor only.
