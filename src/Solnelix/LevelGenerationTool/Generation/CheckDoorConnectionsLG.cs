@@ -29,6 +29,11 @@ namespace Solnelix.LevelGenerationTool.Generation
             Orientation doorDir = Orientation.Horizontal;
             for (int doorID = 0; doorID < _room.roomDoorData.Count; ++doorID)
             {
+                // find door location in region space
+                doorCoord = RoomAppendageData.ConvertAppendageToRegionSpace(_room, _room.roomDoorData[doorID]);
+                // Stored on the door so that FindDoorInScene, CheckConjoiningRoomDoors and SaveDoors
+                // use its region-space position at the room's current placement.
+                _room.roomDoorData[doorID].regionNode = doorCoord;
                 // check if door overlaps another door
                 if (FindDoorInScene(_room, _room.roomDoorData[doorID]))
                 {
@@ -36,8 +41,7 @@ namespace Solnelix.LevelGenerationTool.Generation
                     {
                         Debug.Log("Found door in scene");
                     }
-                    // Any overlap rejects the room at once; FindDoorInScene uses the regionNode
-                    // this door held before the assignment further down in this iteration.
+                    // Any overlap rejects the room at once.
                     return false;
                 }
                 // Quarter turns 1 and 3 swap Horizontal and Vertical, while 0 and 2 keep the
@@ -75,11 +79,6 @@ namespace Solnelix.LevelGenerationTool.Generation
                         break;
                 }
 
-                // find door location in region space
-                doorCoord = RoomAppendageData.ConvertAppendageToRegionSpace(_room, _room.roomDoorData[doorID]);
-                // Stored on the door so that CheckConjoiningRoomDoors and SaveDoors can use its
-                // region-space position later.
-                _room.roomDoorData[doorID].regionNode = doorCoord;
                 // make sure door coord in accessible spot
                 if (!CheckBoundariesLG.NodeWithinShipBounds(doorCoord))
                 {
