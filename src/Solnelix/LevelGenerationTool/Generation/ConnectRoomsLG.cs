@@ -31,7 +31,8 @@ namespace Solnelix.LevelGenerationTool.Generation
 		/// wrapping to 0 as i advances, so the pairs are tried in order. A pair is used only when
 		/// both doors pass FindDoor and share a floor. If FindPath fails, the outer loop resumes
 		/// from the current i and j and tries the next pair. With preset doors, FindDoor's checks
-		/// are skipped and each end node comes from the door's stored regionNode.
+		/// are skipped, each end node comes from the door's stored regionNode, and a failed
+		/// FindPath returns false.
 		/// </summary>
 		public static bool PathBetween2Rooms (Room _room1, Room _room2, DoorData _presetDoor1 = null, 
 		                                                                DoorData _presetDoor2 = null)
@@ -155,6 +156,10 @@ namespace Solnelix.LevelGenerationTool.Generation
 						outDoor1.connected = false;
 						outDoor2.connected = false;
 						doorsFound = false;
+						// Preset doors have no other pair to try.
+						if (_presetDoor1 != null || _presetDoor2 != null) {
+							return false;
+						}
 					} else {
 						outDoor1.connected = true;
 						outDoor2.connected = true;
