@@ -221,8 +221,9 @@ namespace Solnelix.LevelGenerationTool.Generation
 					           && RoomAppendageData.CheckAppendageList<DoorData> (_corridorNode, Orientation.Horizontal)) {
 						return true;
 					} else {//there is a door connection room for up and down
-						// When both z neighbours are rooms, a door at the tile's own node must be
-						// paired with a door at z+1 or at z-1.
+						// When both z neighbours are rooms, a door at the tile's own node (the
+						// z-1 side) must be paired with a door at z+1; a door at z-1 lies on that
+						// room's far side.
 						if (LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z + 1 ].nodeType == RoomStructure.Room
 						    && LevelGeneration.Instance.nodeData [ (int)temp.x ] [ (int)temp.y ][ (int)temp.z - 1 ].nodeType == RoomStructure.Room) {//if is a room doorway
 							if (RoomAppendageData.CheckAppendageList<DoorData> (_corridorNode, Orientation.Horizontal)
@@ -230,7 +231,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 								return true;//destination door is hallway and has same orientation
 							}
 							if (RoomAppendageData.CheckAppendageList<DoorData> (_corridorNode, Orientation.Horizontal)
-							    && RoomAppendageData.CheckAppendageList<DoorData> (new Vector3 (_corridorNode.x, _corridorNode.y, _corridorNode.z - 1), Orientation.Horizontal)) {//if either a corridor or room neighbors the door node region space
+							    && RoomAppendageData.CheckAppendageList<DoorData> (new Vector3 (_corridorNode.x, _corridorNode.y, _corridorNode.z + 1), Orientation.Horizontal)) {//if either a corridor or room neighbors the door node region space
 								return true;//destination door is hallway and has same orientation
 								//involved doors could be different orientations
 							}
@@ -267,7 +268,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 								//<><>C<><>
 								//		<>
 							} else if (RoomAppendageData.CheckAppendageList<DoorData> (_corridorNode, Orientation.Vertical)
-							           && RoomAppendageData.CheckAppendageList<DoorData> (new Vector3 (_corridorNode.x - 1, _corridorNode.y, _corridorNode.z), Orientation.Vertical)) {//if either a corridor or room neighbors the door node region space
+							           && RoomAppendageData.CheckAppendageList<DoorData> (new Vector3 (_corridorNode.x + 1, _corridorNode.y, _corridorNode.z), Orientation.Vertical)) {//if either a corridor or room neighbors the door node region space
 								return true;//destination door is hallway and has same orientation
 								//in this case both doors have same orientation but both doors are in line
 								//involved doors could be different orientations
