@@ -325,7 +325,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 
             //Path found
             int path = 0;
-            Vector3 lastMag = Vector3.zero;
+            Vector3 lastMag = currentNode.Position;
             // Walks the PreviousNode chain from the reached node back to the node whose
             // DistanceCovered is 0, handling that node too before the break below.
             while (currentNode.DistanceCovered >= 0)
@@ -353,9 +353,9 @@ namespace Solnelix.LevelGenerationTool.Generation
                     LevelGeneration.Instance.nodeData[(int)nodeToAdd.x][(int)nodeToAdd.y][(int)nodeToAdd.z].occupied = true;
                     LevelGeneration.Instance.nodeData[(int)nodeToAdd.x][(int)nodeToAdd.y][(int)nodeToAdd.z].nodeType = _pathType;
 
-                    // When this cell's y differs from lastMag.y, two blocks of xJump by yJump by
-                    // zJump cells are flagged in nodeYAccess, one starting at this cell and one
-                    // starting at lastMag.
+                    // When this cell's y differs from lastMag.y, the cell walked just before it,
+                    // two blocks of xJump by yJump by zJump cells are flagged in nodeYAccess, one
+                    // starting at this cell and one starting at lastMag.
                     if (lastMag.y != nodeToAdd.y)
                     {
                         for (int x = 0; x < xJump; x++)
@@ -384,6 +384,8 @@ namespace Solnelix.LevelGenerationTool.Generation
                     // Counts only cells newly claimed by this call.
                     path++;
                 }
+
+                lastMag = nodeToAdd;
 
                 if (currentNode.DistanceCovered == 0)
                     break;
@@ -453,12 +455,12 @@ namespace Solnelix.LevelGenerationTool.Generation
                         distance++;
                     }
 
-                    // The loop stops once the read index reaches the last queued node; if the seed
+                    // The loop stops once the read index passes the last queued node; if the seed
                     // adds no neighbours, nodesAdded becomes 1 against a list of one and the flood
                     // ends after that single cell.
                     nodesAdded++;
                 }
-                while (nodesAdded < nl.Count - 1);
+                while (nodesAdded < nl.Count);
             }
 
             // Empties the search queue; claimed cells remain in _savedNodes and in the level grid.
