@@ -678,8 +678,8 @@ namespace Solnelix.LevelGenerationTool
             var extraRooms = new List<Room>();
 
             // jLower holds the room's minimum count and jUpper the number of copies it should
-            // reach; both are reused for every room.
-            int jLower = 0, jUpper = 0;
+            // reach; both are reused for every room. endRoomTries counts the tries of "EndRoom (0)".
+            int jLower = 0, jUpper = 0, endRoomTries = 0;
             Room currentRoom = null;
             var highestPriorityValue = 0;
 
@@ -745,11 +745,13 @@ namespace Solnelix.LevelGenerationTool
                                             currentRoom.transform.position = Vector3.zero;
                                             currentRoom.transform.parent = roomsParent.transform;
                                             currentRoom.roomIndex = j;
-                                            // The copy's name is saved because currentRoom may no
-                                            // longer be usable once positioning has run.
+                                            // The copy's name and its region's node count are saved
+                                            // because currentRoom may no longer be usable once
+                                            // positioning has run.
                                             currentRoom.RandomRegion();
 
                                             var tempName = currentRoom.name;
+                                            var tempNodeCount = RegionManager.Instance.regions[currentRoom.regionChoiceIndex].associatedNodes.Count;
 
                                             // Spawn the remove room snippets  
                                             if (removeRooms)
@@ -784,11 +786,13 @@ namespace Solnelix.LevelGenerationTool
                                                 {
                                                     // A copy named "EndRoom (0)" that did not survive is
                                                     // retried at the same index straight away, because
-                                                    // j-- cancels the loop's increment.
+                                                    // j-- cancels the loop's increment; it is tried at
+                                                    // most once for each node of its region, so the tries
+                                                    // end when no spot is far enough from the start room.
                                                     switch (tempName)
                                                     {
                                                         case "EndRoom (0)":
-                                                            j--;
+                                                            if (++endRoomTries < tempNodeCount) j--;
                                                             break;
                                                     }
                                                 }
