@@ -248,7 +248,7 @@ namespace Solnelix.LevelGenerationTool
 			roomLights = GetComponentsInChildren<GenericLight>();
 		}
 
-		private List<MeshCollider> roomColls;
+		private List<MeshCollider> roomColls = new List<MeshCollider>();
 		public int itemsSpawned;
 		/// <summary>
 		/// Static and shared by every Room; this class only adds keys and increments counts, so it
@@ -261,7 +261,8 @@ namespace Solnelix.LevelGenerationTool
 		/// Instantiates the model at _index and resets its local transform, then swaps it out until
 		/// it passes the separation check. It builds collider children, sets the bounds and stores
 		/// the final index in currentRoomID. The index may change inside this method, so callers
-		/// should read CurrentRoomID instead of relying on _index.
+		/// should read CurrentRoomID instead of relying on _index. An index of -1, which
+		/// ChooseRandomRoomID gives once every model has reached its maxCount, spawns no model.
 		/// </summary>
 		public void SpawnRoomModel(int _index, Room _room, Vector3 _sepObjNode = new Vector3())
 		{
@@ -270,6 +271,9 @@ namespace Solnelix.LevelGenerationTool
 			collisionMeshes = new List<MeshCollider>();
 
 			var roomModelIndex = _index;
+
+			if (roomModelIndex < 0)
+				return;
 
 			GameObject roomModelClone = null;
 
@@ -303,6 +307,12 @@ namespace Solnelix.LevelGenerationTool
                     {
                         GameObject objectToRemove = roomModelClone;
                         roomModelIndex = ChooseRandomRoomID();
+
+                        if (roomModelIndex < 0)
+                        {
+                            DestroyImmediate(objectToRemove);
+                            return;
+                        }
 
                         roomModelClone = Instantiate(roomModels[roomModelIndex].model);
 
@@ -433,7 +443,7 @@ namespace Solnelix.LevelGenerationTool
 		/// Picks a region ID at random and maps it to its position in RegionManager's list, then
 		/// copies that region's primary type. The lookup loop does not stop at the first hit, so
 		/// with duplicate IDs the last match wins. If no region matches, regionChoiceIndex keeps
-		/// its earlier value.
+		/// its earlier value; with no region to offer, an error is logged and nothing is picked.
 		/// </summary>
 		public void RandomRegion()
 		{		
@@ -462,6 +472,7 @@ namespace Solnelix.LevelGenerationTool
 				if(regionsCustomIDs.Count == 0)
 				{
 					Debug.LogError("No regions were found for " + name + ".");
+					return;
 				}
 
 				regionChoice = regionsCustomIDs[UnityEngine.Random.Range(0, regionsCustomIDs.Count)];
@@ -497,7 +508,8 @@ namespace Solnelix.LevelGenerationTool
 		/// With zero or one model it returns 0 and leaves the counts alone. Otherwise the first
 		/// model whose spawn area contains regionNode is returned at once. After that, spawn-area
 		/// models are removed and a random or weighted pick is made, or, with min/max counts on,
-		/// the first model still under its minCount is taken.
+		/// the first model still under its minCount is taken; when every model has reached its
+		/// maxCount it returns -1.
 		/// </summary>
 		public int ChooseRandomRoomID()
 		{
@@ -605,6 +617,7 @@ namespace Solnelix.LevelGenerationTool
 							if(tempRoomModels.Count == 0)
 							{
 								Debug.LogError("No model to spawn - max models met.");
+								return -1;
 							}
 						}
 					}
