@@ -159,10 +159,11 @@ namespace Solnelix.LevelGenerationTool.RoomBuilding
                 if (_jfd != null) { break; }
             }
 
-            // A single false entry makes the whole result false.
+            // A single false entry among the joints tested (the first index entries) makes the
+            // whole result false.
             bool result = true;
 
-            for (int i = 0; i < checks.Length; i++)
+            for (int i = 0; i < index; i++)
             {
                 if (checks[i] == false)
                 {
