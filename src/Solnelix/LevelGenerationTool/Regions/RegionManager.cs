@@ -453,10 +453,10 @@ namespace Solnelix.LevelGenerationTool.Regions
         }
 
         /// <summary>
-        /// True when the checked slots hold nothing but _regionID. With a negative _startingIndex
-        /// every slot must equal _regionID; with a starting index, slots from it on must all be 0
-        /// when _regionID is 0 and otherwise may be _regionID or 0. Slots [3,0,3] with _regionID 3
-        /// fail with no index but pass with index 0. Out-of-bounds nodes return true.
+        /// True when the checked slots hold nothing but _regionID. A negative _startingIndex checks
+        /// every slot, otherwise slots from that index on; they must all be 0 when _regionID is 0
+        /// and otherwise may be _regionID or 0. Slots [3,0,3] with _regionID 3 pass, and
+        /// [3,0,4] fail. Out-of-bounds nodes return true.
         /// </summary>
         public bool CheckNodeForRegionExclusive(Vector3 _node, int _regionID, int _startingIndex = -1)
         {
@@ -472,9 +472,9 @@ namespace Solnelix.LevelGenerationTool.Regions
                 {
                     for (int i = 0; i < regionData.regionID.Count; i++)
                     {
-                        // The second clause can only hold when the first already does, so any slot
-                        // differing from _regionID, zeros included, fails the node.
-                        if (regionData.regionID[i] != _regionID || (_regionID > 0 && regionData.regionID[i] != _regionID && regionData.regionID[i] != 0))
+                        // As with a starting index: any non-zero slot fails region 0, and a slot
+                        // other than _regionID or 0 fails any other region.
+                        if ((_regionID == 0 && regionData.regionID[i] != _regionID) || (_regionID > 0 && regionData.regionID[i] != _regionID && regionData.regionID[i] != 0))
                         {
 
                             return false;
@@ -511,10 +511,10 @@ namespace Solnelix.LevelGenerationTool.Regions
         }
 
         /// <summary>
-        /// True when the checked slots contain at least one of the listed IDs, when the node lies
-        /// outside the ship bounds, or when _regionID is empty. Every row of matrix is filled by
-        /// the same scan, marking the first listed ID equal to each slot value, so exclusiveFlag
-        /// ends up all true or all false.
+        /// True when the checked slots contain at least one of the listed IDs and no other
+        /// non-zero ID, when the node lies outside the ship bounds, or when _regionID is empty.
+        /// Every row of matrix is filled by the same scan, marking the first listed ID equal to
+        /// each slot value, so exclusiveFlag ends up all true or all false.
         /// </summary>
         public bool CheckNodeForRegionExclusive(Vector3 _node, List<int> _regionID, int _startingIndex = -1)
         {
@@ -555,6 +555,9 @@ namespace Solnelix.LevelGenerationTool.Regions
                                     break;
                                 }
                             }
+
+                            if (regionData.regionID[j] != 0 && !_regionID.Contains(regionData.regionID[j]))
+                                return false;
                         }
 
                     }
@@ -570,6 +573,9 @@ namespace Solnelix.LevelGenerationTool.Regions
                                     break;
                                 }
                             }
+
+                            if (regionData.regionID[j] != 0 && !_regionID.Contains(regionData.regionID[j]))
+                                return false;
                         }
                     }
                 }
