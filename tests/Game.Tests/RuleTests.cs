@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Linq;
 using GatewayMisc;
 using Solnelix.LevelGenerationTool.Helper;
 using Solnelix.LevelGenerationTool.LevelSettings;
 using Solnelix.LevelGenerationTool.Regions;
+using Solnelix.LevelGenerationTool.RoomBuilding;
 using UnityEngine;
 using Xunit;
 
@@ -119,6 +121,16 @@ namespace Game.Tests
         public void OrientToVector_NullGivesZero()
         {
             Assert.Equal(Vector3.zero, OrientTools.OrientToVector(Orient.Null));
+        }
+
+        // InitCategoryData keeps one entry per category at its index: an entry out of place goes, the missing ones are added.
+        [Fact]
+        public void InitCategoryData_RealignsAShortListOutOfOrder()
+        {
+            var list = new List<RoomCategoryData> { new RoomCategoryData { category = RoomCategory.None, maxAmount = 2 }, new RoomCategoryData { category = RoomCategory.FancyCategory } };
+            RoomCategoryData.InitCategoryData(ref list);
+            Assert.Equal(System.Enum.GetValues<RoomCategory>(), list.Select(d => d.category));
+            Assert.Equal(2, list[0].maxAmount);
         }
 
         // A from local down, B from local -x; (0,0,90) is the worked example in Switcher.cs.
