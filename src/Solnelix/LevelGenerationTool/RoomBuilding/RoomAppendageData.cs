@@ -391,7 +391,7 @@ namespace Solnelix.LevelGenerationTool.RoomBuilding
                 }
                 else
                 {
-                    result.x = ((_appendage.x - Settings.ShipPos.x - ((Settings.CuboidDim.z) * 0.5f)) / Settings.CuboidDim.x);
+                    result.x = ((_appendage.x - Settings.ShipPos.x - ((Settings.CuboidDim.x) * 0.5f)) / Settings.CuboidDim.x);
                     result.z = ((_appendage.z - Settings.ShipPos.z) / Settings.CuboidDim.z);
                 }
             }
