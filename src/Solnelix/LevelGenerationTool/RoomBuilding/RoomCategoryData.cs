@@ -39,13 +39,16 @@ namespace Solnelix.LevelGenerationTool.RoomBuilding
                 // Removes any entry whose category does not equal its index or whose index is past
                 // the enum's length, whatever the list's length. After a removal, i and the count
                 // step back so that the entry shifted into slot i is also checked.
-                for (int i = 0; i < currentDataCount; i++)
+                if (currentDataCount > 0)
                 {
-                    if ((int)_dataList[i].category != i || i >= currentEnumCount)
+                    for (int i = 0; i < currentDataCount; i++)
                     {
-                        _dataList.RemoveAt(i);
-                        currentDataCount--;
-                        i--;
+                        if ((int)_dataList[i].category != i || i >= currentEnumCount)
+                        {
+                            _dataList.RemoveAt(i);
+                            currentDataCount--;
+                            i--;
+                        }
                     }
                 }
                 // Appends categories from the current count upward; for example, with three enum
