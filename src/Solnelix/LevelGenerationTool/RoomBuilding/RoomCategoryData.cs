@@ -37,9 +37,9 @@ namespace Solnelix.LevelGenerationTool.RoomBuilding
                 var currentEnumCount = Enum.GetNames(typeof(RoomCategory)).Length;
 
                 // Removes any entry whose category does not equal its index or whose index is past
-                // the enum's length. After a removal, i and the count step back so that the entry
-                // shifted into slot i is also checked.
-                if (currentDataCount > currentEnumCount)
+                // the enum's length, whatever the list's length. After a removal, i and the count
+                // step back so that the entry shifted into slot i is also checked.
+                if (currentDataCount > 0)
                 {
                     for (int i = 0; i < currentDataCount; i++)
                     {
