@@ -257,6 +257,25 @@ public class RoomContentsTests
         Assert.True(parts[2].gameObject.activeSelf);
     }
 
+    // Meshes without normals, UVs or tangents take zeros for them, so each set keeps one entry per vertex.
+    [Fact]
+    public void CombineMeshes_KeepsEachSetWithItsVertices_WhenSomeSourcesLackIt()
+    {
+        Material red = new Material();
+        Mesh Bare() => new Mesh { vertices = new Vector3[3], triangles = new[] { 0, 1, 2 } };
+        Mesh cube = Mesh.Box(Vector3.one);
+        cube.uv = Enumerable.Repeat(Vector2.one, 8).ToArray();
+        MeshRenderer box = Part(Vector3.zero, Vector3.one, red, cube);
+        box.transform.rotation = Quaternion.Euler(0, 90, 0);
+        var parts = new List<MeshRenderer> { Part(Vector3.zero, Vector3.one, red, Bare()), box, Part(Vector3.zero, Vector3.one, red, Bare()) };
+        Mesh m = GameObjectExtensions.CombineMeshes(parts, new GameObject("Merged"));
+        Assert.Equal(new[] { 14, 14, 14, 14 }, new[] { m.normals.Length, m.uv.Length, m.tangents.Length, m.vertexCount });
+        Near(Quaternion.Euler(0, 90, 0) * cube.normals[0], m.normals[3]);
+        Assert.Equal((Vector3.zero, Vector2.zero, Vector2.one, Vector2.zero), (m.normals[11], m.uv[2], m.uv[3], m.uv[11]));
+        Near(Vector3.zero, m.tangents[2]);
+        Near(new Vector3(0, 0, -1), m.tangents[3]); // the box's tangent (1, 0, 0) turned with it
+    }
+
     [Theory]
     [InlineData(2, 4, 140, 280)] // tall grid: the height fills the window less its margins
     [InlineData(4, 1, 480, 120)] // wide grid: the width does

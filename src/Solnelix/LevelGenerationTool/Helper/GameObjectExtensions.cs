@@ -263,7 +263,7 @@ namespace Solnelix.LevelGenerationTool.Helper
             // Orders renderers by shared mesh name, and for equal names by the distance of their
             // position from the world origin. Identical meshes therefore sit next to each other
             // before the list is cut into runs.
-            _meshRenderers.Sort((x, y) => x.GetComponent<MeshFilter>().sharedMesh.name.CompareTo(y.GetComponent<MeshFilter>().sharedMesh.name) < 0 ? x.GetComponent<MeshFilter>().sharedMesh.name.CompareTo(y.GetComponent<MeshFilter>().sharedMesh.name) : x.GetComponent<MeshFilter>().sharedMesh.name.CompareTo(y.GetComponent<MeshFilter>().sharedMesh.name) > 0 ? x.GetComponent<MeshFilter>().sharedMesh.name.CompareTo(y.GetComponent<MeshFilter>().sharedMesh.name) : x.transform.position.magnitude > y.transform.position.magnitude  ? 1 : -1);
+            _meshRenderers.Sort((x, y) => x.GetComponent<MeshFilter>().sharedMesh.name.CompareTo(y.GetComponent<MeshFilter>().sharedMesh.name) < 0 ? x.GetComponent<MeshFilter>().sharedMesh.name.CompareTo(y.GetComponent<MeshFilter>().sharedMesh.name) : x.GetComponent<MeshFilter>().sharedMesh.name.CompareTo(y.GetComponent<MeshFilter>().sharedMesh.name) > 0 ? x.GetComponent<MeshFilter>().sharedMesh.name.CompareTo(y.GetComponent<MeshFilter>().sharedMesh.name) : x.transform.position.magnitude.CompareTo(y.transform.position.magnitude));
             int i = 0;
             List<MeshRenderer> toCombine = new List<MeshRenderer>();
             
@@ -424,19 +424,28 @@ namespace Solnelix.LevelGenerationTool.Helper
 
             // Vertices must be set before the triangles that index them.
             combined.vertices = vertices3duplicated.ToArray();
+            // Each set a source supplied is padded with zeros for the sources after the last one
+            // that had it, so it holds one entry per vertex.
+            if(tangents.Count > 0)
+            {
+                tangents.AddRange(new Vector4[vertices3duplicated.Count - tangents.Count]);
+            }
             combined.tangents = tangents.ToArray();
 
             // Normals and UV sets are assigned only when at least one source supplied them.
             if(normals.Count > 0)
             {   
+                normals.AddRange(new Vector3[vertices3duplicated.Count - normals.Count]);
                 combined.normals = normals.ToArray();
             }   
             if(vertices2duplicated.Count > 0)
             {
+                vertices2duplicated.AddRange(new Vector2[vertices3duplicated.Count - vertices2duplicated.Count]);
                 combined.uv = vertices2duplicated.ToArray();
             }
             if(uv2.Count > 0)
             {
+                uv2.AddRange(new Vector2[vertices3duplicated.Count - uv2.Count]);
                 combined.uv2 = uv2.ToArray();
             }
     
@@ -492,12 +501,14 @@ namespace Solnelix.LevelGenerationTool.Helper
             Vector3[] meshVertices  =   meshToMerge.vertices;
             Vector4[] meshTangents  =   meshToMerge.tangents;
 
-            tangents.AddRange(meshTangents);
-
             for(int i = 0; i < meshVertices.Length; ++i)
             {
                 //Adjust the vertices
                 meshVertices[i] = transformMatrix.MultiplyPoint3x4(meshVertices[i]);
+
+                // A mesh imported without tangents has none to adjust.
+                if(meshTangents.Length == 0)
+                    continue;
 
                 //Adjust the tangent
                 Vector3 t       = new Vector3(meshTangents[i].x, meshTangents[i].y, meshTangents[i].z);//Vector4 to Vector3
@@ -509,6 +520,13 @@ namespace Solnelix.LevelGenerationTool.Helper
 
             //Add to the buffer
             vertices.AddRange(meshVertices);
+            // Each set below is first padded with zeros for the earlier sources that lacked it, so
+            // every entry stays with its own vertex.
+            if(meshTangents.Length > 0)
+            {
+                tangents.AddRange(new Vector4[vertexOffset - tangents.Count]);
+                tangents.AddRange(meshTangents);
+            }
 
             //Adjust the normals
             Quaternion q            = Quaternion.LookRotation(transformMatrix.GetColumn(2), transformMatrix.GetColumn(1));
@@ -521,6 +539,7 @@ namespace Solnelix.LevelGenerationTool.Helper
                     // columns, so scale never stretches them.
                     normalsAndTangents[i] = q * normalsAndTangents[i];
                 }
+                normals.AddRange(new Vector3[vertexOffset - normals.Count]);
                 normals.AddRange(normalsAndTangents);
             }
 
@@ -529,12 +548,14 @@ namespace Solnelix.LevelGenerationTool.Helper
             // A mesh without this UV set adds nothing to the buffer.
             if (vertices2duplicated != null && vertices2duplicated.Length > 0)
             {
+                uv1s.AddRange(new Vector2[vertexOffset - uv1s.Count]);
                 uv1s.AddRange(vertices2duplicated);
             }
 
             vertices2duplicated = meshToMerge.uv2;
             if (vertices2duplicated != null && vertices2duplicated.Length > 0)
             {
+                uv2s.AddRange(new Vector2[vertexOffset - uv2s.Count]);
                 uv2s.AddRange(vertices2duplicated);
             }
 
