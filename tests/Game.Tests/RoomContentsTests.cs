@@ -102,6 +102,19 @@ public class RoomContentsTests
     }
 
     [Fact]
+    public void NRRPrefabProxy_WhosePrefabCarriesAProxy_SpawnsOnlyItsPrefab()
+    {
+        GameObject plant = new GameObject("Potted");
+        plant.AddComponent<NRRPrefabProxy>().Prefab = Engine.Asset(new GameObject("Pot"));
+        var proxy = Off("PottedProxy").AddComponent<NRRPrefabProxy>();
+        proxy.Prefab = Engine.Asset(plant);
+        proxy.gameObject.SetActive(true);
+        Assert.Equal("Potted (Switched)", proxy.Child.name);
+        Assert.Null(proxy.Child.GetComponent<NRRPrefabProxy>());
+        Assert.Null(GameObject.Find("Pot (Switched)")); // the copy's own proxy does not spawn
+    }
+
+    [Fact]
     public void AntiCulling_MarksTheFacesOfTheirCells()
     {
         LevelGeneration gen = Level();

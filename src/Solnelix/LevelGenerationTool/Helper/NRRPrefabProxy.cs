@@ -32,6 +32,7 @@ namespace Solnelix.LevelGenerationTool.Helper {
 
 		public void Setup() {
 			if (Prefab != null) {
+				allowSpawning = false;
 				GameObject go = SpawnPrefab();
 				allowSpawning = true;
 				child = go;
@@ -45,7 +46,10 @@ namespace Solnelix.LevelGenerationTool.Helper {
 		}
 
 		public void DeleteDebugChildren() {
-			foreach (Transform child in transform) {
+			// Walks backwards because DestroyImmediate removes a child at once and shifts later
+			// indices.
+			for (int i = transform.childCount - 1; i >= 0; i--) {
+				Transform child = transform.GetChild(i);
 				if (child.gameObject.tag == "Debug") {
 					DestroyImmediate(child.gameObject);
 				}
