@@ -177,7 +177,7 @@ public class RoomContentsTests
         arm.bones = new[] { body.transform, Child("Tail", model).transform };
         var scene = new GameObject("Bot").AddComponent<DynamicModel>();
         scene.model = model;
-        Transform sBody = Child("Body", scene.gameObject).transform, sArm = Child("Arm", scene.gameObject).transform; // no Tail
+        Transform sBody = Child("Body", scene.gameObject).transform, sArm = Child("Arm", scene.gameObject).transform; // no Tail yet
         Assert.Same(sArm, scene.GetHeirarchy()["Arm"]);
         scene.Deploy();
         Assert.Same(mesh, sBody.GetComponent<MeshFilter>().sharedMesh);
@@ -185,9 +185,12 @@ public class RoomContentsTests
         Assert.Equal(new[] { sBody }, sArm.GetComponent<SkinnedMeshRenderer>().bones);
         scene.ApplyTransformsFromModel();
         Assert.Equal(Vector3.up, sBody.localPosition);
+        GameObject sTail = Child("Tail", scene.gameObject); // a renderer the model's empty Tail lacks
+        sTail.AddComponent<MeshRenderer>();
         scene.RemoveModels();
         Assert.Null(sBody.GetComponent<MeshRenderer>());
         Assert.Null(sArm.GetComponent<SkinnedMeshRenderer>());
+        Assert.Null(sTail.GetComponent<MeshRenderer>());
     }
 
     [Fact]

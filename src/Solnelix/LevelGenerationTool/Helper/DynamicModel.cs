@@ -46,7 +46,7 @@ namespace Solnelix.LevelGenerationTool.Helper {
 					SkinnedMeshRenderer modelSkinnedRenderer = modelTrans [m].GetComponent<SkinnedMeshRenderer> ();
 					if (meshRenderer != null && meshRenderer.name == modelTrans[m].name) {
 						MeshFilter sceneFilter = meshRenderer.GetComponent<MeshFilter> ();
-						MeshFilter modelFilter = modelRenderer.GetComponent<MeshFilter> ();
+						MeshFilter modelFilter = modelRenderer != null ? modelRenderer.GetComponent<MeshFilter> () : null;
 						bool destroy = false;
 						if (sceneFilter == null) {
 							destroy = true;
@@ -240,8 +240,8 @@ namespace Solnelix.LevelGenerationTool.Helper {
 			if (name != model.name ) {
 				ErrorData data = CreateData ();
 				data.title = "Root - Warning!";
-				data.scene = model.transform;
-				data.model = transform;
+				data.scene = transform;
+				data.model = model.transform;
 				data.reason = "Root and model names do not match!";
 				data.info = name + "\n" + model.name;
 				data.errorLevel = 1;
@@ -433,7 +433,7 @@ namespace Solnelix.LevelGenerationTool.Helper {
 			for (int mIndex = 0; mIndex < modelTrans.Length; ++mIndex) {
 				Transform sceneTrans = null;
 				heirarchy.TryGetValue(modelTrans[mIndex].name, out sceneTrans);
-				if (sceneTrans != null && sceneTrans != this) {
+				if (sceneTrans != null && sceneTrans != transform) {
 					Mesh mesh = GetMeshFromRenderer(modelTrans[mIndex]);
 					if (mesh != null) {
 						MeshCollider[] colliders = (sceneTrans.GetComponents<MeshCollider>() as MeshCollider[]);
