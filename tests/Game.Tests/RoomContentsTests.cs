@@ -329,6 +329,19 @@ public class RoomContentsTests
         Assert.Equal(new[] { 1f, 9f }, Kids(shelf.transform, "D_").Select(d => d.position.x).OrderBy(x => x));
     }
 
+    [Fact]
+    public void PointInBox_StaysInsideATurnedBox()
+    {
+        Random.seed = 3;
+        Transform box = new GameObject("Zone").transform;
+        (box.position, box.rotation, box.localScale) = (new Vector3(5, 0, 5), Quaternion.Euler(0, 45, 0), new Vector3(4, 1, 0.2f));
+        for (int i = 0; i < 20; i++)
+        {
+            Vector3 local = box.InverseTransformPoint(GeoHelper.PointInBox(box));
+            Assert.True(Mathf.Max(Mathf.Abs(local.x), Mathf.Abs(local.y), Mathf.Abs(local.z)) <= 0.501f, local.ToString());
+        }
+    }
+
     [Theory]
     [InlineData(Cat.Medium, Cat.Large, true, 1, 1050f)] // fits, region under its cap, the preferred region
     [InlineData(Cat.Small, Cat.Any, false, 2, 700f)]    // fits loosely, region at its cap, not preferred

@@ -112,10 +112,11 @@ namespace Solnelix.LevelGenerationTool.Helper
             Vector3 right   = _transform.right.normalized;
             Vector3 dim     = _transform.localScale * 0.5f;
 
-            // Each axis vector is scaled component by component by a random value in -1..1 and by
-            // half that axis's scale. For an unrotated transform with scale (4,2,6), the offsets
-            // span ±2, ±1 and ±3.
-            position = (dim.x * MathHelper.GetRandomVector3(-right, right)) + (dim.y * MathHelper.GetRandomVector3(-up, up)) + (dim.z * MathHelper.GetRandomVector3(-forward, forward));
+            // Each axis vector is scaled component by component by a random value in -1..1 and
+            // only its part along that axis (between -1 and 1 of it) is kept, times half that
+            // axis's scale, so a turned box keeps its points inside. For an unrotated transform
+            // with scale (4,2,6), the offsets span ±2, ±1 and ±3.
+            position = (dim.x * Vector3.Dot(MathHelper.GetRandomVector3(-right, right), right) * right) + (dim.y * Vector3.Dot(MathHelper.GetRandomVector3(-up, up), up) * up) + (dim.z * Vector3.Dot(MathHelper.GetRandomVector3(-forward, forward), forward) * forward);
             // The offset is added to localPosition, which is the transform's position relative to
             // its parent.
             position += _transform.localPosition;
