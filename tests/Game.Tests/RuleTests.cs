@@ -69,6 +69,24 @@ namespace Game.Tests
             Assert.Equal(expected, MathHelper.RandomSelection(new List<float>(weights)));
         }
 
+        // Vectors that == calls equal find the same dictionary key.
+        [Fact]
+        public void Vector3Comparer_NearEqualKeysFindTheSameEntry()
+        {
+            var cells = new Dictionary<Vector3, int>(new Vector3Comparer()) { [new Vector3(15f, 1f, 13f)] = 1 };
+            Vector3 near = new Vector3(15f, 1f, 13.000001f);
+            Assert.True(cells.ContainsKey(near));
+            Assert.True(cells.TryAdd(new Vector3(16f, 1f, 13f), 2) && !cells.TryAdd(near, 3));
+        }
+
+        [Fact]
+        public void ConvertToList_AppendsToALongerList()
+        {
+            var list = new List<string> { "a", "b", "c" };
+            Assert.Same(list, new[] { "d" }.ConvertToList(list));
+            Assert.Equal(new[] { "a", "b", "c", "d" }, list);
+        }
+
         // World point -> node: (p - ShipPos) / CuboidDim(10,10,10), floored; below ShipPos goes negative.
         [Theory]
         [InlineData(25f, 5f, 37f, 2, 0, 3)]

@@ -143,7 +143,7 @@ namespace Solnelix.LevelGenerationTool.Helper
                 _destination = new List<string>();
             }
 
-            _destination.Capacity = _source.Length;
+            _destination.Capacity = _destination.Count + _source.Length;
 
             for (int i = 0; i < _source.Length; i++)
             {

@@ -82,13 +82,13 @@ namespace Solnelix.LevelGenerationTool.Helper
                 total += returnList[i];
             }
 
-            // With no usable total, each entry becomes 1/Count, e.g. 0.25 for four entries. An
+            // With no usable total, each entry becomes 100/Count, e.g. 25 for four entries. An
             // empty list is returned unchanged.
             if(total <= 0 || float.IsNaN(total))
             {
                 for(int i = 0; i < returnList.Count; ++i)
                 {
-                    returnList[i] = 1.0f / returnList.Count;
+                    returnList[i] = 100.0f / returnList.Count;
                 }
             }
             else

@@ -1,6 +1,7 @@
 /*
- * Equality comparer for Vector3 dictionary keys that uses Unity's approximate == operator and
- * Vector3's own hash code.
+ * Equality comparer for Vector3 dictionary keys that uses Unity's approximate == operator. Keys
+ * that == calls equal may differ in their bits, so every key shares one hash code and a lookup
+ * compares the keys one by one.
  */
 #region Namespaces
 
@@ -20,7 +21,7 @@ namespace Solnelix.LevelGenerationTool.Helper
 
         public int GetHashCode(Vector3 _one)
         {
-            return _one.GetHashCode();
+            return 0;
         }
     }
 }
