@@ -102,6 +102,19 @@ public class RoomContentsTests
     }
 
     [Fact]
+    public void NRRPrefabProxy_WhosePrefabCarriesAProxy_SpawnsOnlyItsPrefab()
+    {
+        GameObject plant = new GameObject("Potted");
+        plant.AddComponent<NRRPrefabProxy>().Prefab = Engine.Asset(new GameObject("Pot"));
+        var proxy = Off("PottedProxy").AddComponent<NRRPrefabProxy>();
+        proxy.Prefab = Engine.Asset(plant);
+        proxy.gameObject.SetActive(true);
+        Assert.Equal("Potted (Switched)", proxy.Child.name);
+        Assert.Null(proxy.Child.GetComponent<NRRPrefabProxy>());
+        Assert.Null(GameObject.Find("Pot (Switched)")); // the copy's own proxy does not spawn
+    }
+
+    [Fact]
     public void AntiCulling_MarksTheFacesOfTheirCells()
     {
         LevelGeneration gen = Level();
@@ -164,7 +177,7 @@ public class RoomContentsTests
         arm.bones = new[] { body.transform, Child("Tail", model).transform };
         var scene = new GameObject("Bot").AddComponent<DynamicModel>();
         scene.model = model;
-        Transform sBody = Child("Body", scene.gameObject).transform, sArm = Child("Arm", scene.gameObject).transform; // no Tail
+        Transform sBody = Child("Body", scene.gameObject).transform, sArm = Child("Arm", scene.gameObject).transform; // no Tail yet
         Assert.Same(sArm, scene.GetHeirarchy()["Arm"]);
         scene.Deploy();
         Assert.Same(mesh, sBody.GetComponent<MeshFilter>().sharedMesh);
@@ -172,9 +185,12 @@ public class RoomContentsTests
         Assert.Equal(new[] { sBody }, sArm.GetComponent<SkinnedMeshRenderer>().bones);
         scene.ApplyTransformsFromModel();
         Assert.Equal(Vector3.up, sBody.localPosition);
+        GameObject sTail = Child("Tail", scene.gameObject); // a renderer the model's empty Tail lacks
+        sTail.AddComponent<MeshRenderer>();
         scene.RemoveModels();
         Assert.Null(sBody.GetComponent<MeshRenderer>());
         Assert.Null(sArm.GetComponent<SkinnedMeshRenderer>());
+        Assert.Null(sTail.GetComponent<MeshRenderer>());
     }
 
     [Fact]
@@ -257,6 +273,25 @@ public class RoomContentsTests
         Assert.True(parts[2].gameObject.activeSelf);
     }
 
+    // Meshes without normals, UVs or tangents take zeros for them, so each set keeps one entry per vertex.
+    [Fact]
+    public void CombineMeshes_KeepsEachSetWithItsVertices_WhenSomeSourcesLackIt()
+    {
+        Material red = new Material();
+        Mesh Bare() => new Mesh { vertices = new Vector3[3], triangles = new[] { 0, 1, 2 } };
+        Mesh cube = Mesh.Box(Vector3.one);
+        cube.uv = Enumerable.Repeat(Vector2.one, 8).ToArray();
+        MeshRenderer box = Part(Vector3.zero, Vector3.one, red, cube);
+        box.transform.rotation = Quaternion.Euler(0, 90, 0);
+        var parts = new List<MeshRenderer> { Part(Vector3.zero, Vector3.one, red, Bare()), box, Part(Vector3.zero, Vector3.one, red, Bare()) };
+        Mesh m = GameObjectExtensions.CombineMeshes(parts, new GameObject("Merged"));
+        Assert.Equal(new[] { 14, 14, 14, 14 }, new[] { m.normals.Length, m.uv.Length, m.tangents.Length, m.vertexCount });
+        Near(Quaternion.Euler(0, 90, 0) * cube.normals[0], m.normals[3]);
+        Assert.Equal((Vector3.zero, Vector2.zero, Vector2.one, Vector2.zero), (m.normals[11], m.uv[2], m.uv[3], m.uv[11]));
+        Near(Vector3.zero, m.tangents[2]);
+        Near(new Vector3(0, 0, -1), m.tangents[3]); // the box's tangent (1, 0, 0) turned with it
+    }
+
     [Theory]
     [InlineData(2, 4, 140, 280)] // tall grid: the height fills the window less its margins
     [InlineData(4, 1, 480, 120)] // wide grid: the width does
@@ -318,6 +353,19 @@ public class RoomContentsTests
         item.DeterminePrefabBounds();
         Near(new Vector3(1, 2, 3), item.prefabBounds.center);
         Near(new Vector3(2, 2, 2), item.prefabBounds.size);
+    }
+
+    [Fact]
+    public void PointInBox_StaysInsideATurnedBox()
+    {
+        Random.seed = 3;
+        Transform box = new GameObject("Zone").transform;
+        (box.position, box.rotation, box.localScale) = (new Vector3(5, 0, 5), Quaternion.Euler(0, 45, 0), new Vector3(4, 1, 0.2f));
+        for (int i = 0; i < 20; i++)
+        {
+            Vector3 local = box.InverseTransformPoint(GeoHelper.PointInBox(box));
+            Assert.True(Mathf.Max(Mathf.Abs(local.x), Mathf.Abs(local.y), Mathf.Abs(local.z)) <= 0.501f, local.ToString());
+        }
     }
 
     [Theory]
