@@ -42,7 +42,8 @@ namespace Solnelix.LevelGenerationTool.Generation
 			int[] stairCounter = new int[ stairwells ];
 			int stairShaftCounter = 0;
 			// stairShaftCounter counts failed bottom placements across all shafts and is not reset
-			// between them; a bottom prefab is dropped when that total reaches maxAttempts.
+			// between them; a bottom prefab is dropped each time that total reaches a multiple of
+			// maxAttempts.
 			int maxAttempts = 10;
 			for( int i = 0; i < stairwells; i++ ) {
 				stairCounter[ i ] = 0;
@@ -113,7 +114,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 				}
 
 				// destroy any previously generated rooms
-				for( int i = 0; i < rooms.Count; i++ ) {
+				for( int i = rooms.Count - 1; i >= 0; i-- ) {
 					PositionRoomLG.UnoccupyNodes( rooms[ rooms.Count - 1 ] );
 					LevelGeneration.Instance.SendMessage( "DeleteRoom", rooms[ rooms.Count - 1 ] );
 				}
@@ -180,7 +181,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 						else {
 							stairShaftCounter++;
 							Debug.LogWarning( "Placement failed " + stairShaftCounter + " times" );
-							if( stairShaftCounter == maxAttempts ) {
+							if( stairShaftCounter % maxAttempts == 0 ) {
 								possibleBottoms.RemoveAt( choice );
 							}
 							
@@ -243,11 +244,13 @@ namespace Solnelix.LevelGenerationTool.Generation
 								}
 															
 								// Set before every attempt, so the top goes one above the last
-								// height tried, e.g. 4 after a middle at 3.
+								// middle placed, e.g. 4 after a middle at 3; when none fits, it is
+								// set back to the failed height below.
 								stairCounter[ i ] = secondHeight + 1;
 								// choose a valid middle room
 
-								if( UnityEngine.Random.Range( 0, 100 ) <= 50 || possibleNoExitMiddles.Count == 0 ) {
+								// Once every regular middle has failed, only no-exit middles are drawn.
+								if( possibleMiddles.Count > 0 && ( UnityEngine.Random.Range( 0, 100 ) <= 50 || possibleNoExitMiddles.Count == 0 ) ) {
 									choice = UnityEngine.Random.Range( 0, possibleMiddles.Count );
 									toSpawn = possibleMiddles[ choice ];
 									rooms.Add( Instantiate( toSpawn ) as Room );
@@ -309,6 +312,13 @@ namespace Solnelix.LevelGenerationTool.Generation
 									possibleMiddles.Remove( toSpawn );
 									possibleNoExitMiddles.Remove( toSpawn );
 								}
+							}
+
+							// No middle fits at this height, so the stack stops and the top is
+							// tried right above the last middle.
+							if( !success ) {
+								stairCounter[ i ] = secondHeight;
+								break;
 							}
 						}
 					}
