@@ -40,7 +40,8 @@ namespace Solnelix.LevelGenerationTool.Generation
             Vector3 finalPos = Vector3.zero;
 
             // Found by matching the room's regionChoice against each region's regionID; the first
-            // match wins, and it stays null when nothing matches.
+            // match wins, and it stays null when nothing matches, which skips the checks and the
+            // node scan below and reaches the null branch after them.
             RegionEntry giveRegion = null;
 
             // Parallel lists: entry n of _availableRegionFlags is the index into associatedNodes
@@ -59,7 +60,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 
             // A region named Inaccessible means the room has no usable region, so zero is returned
             // and the room is left as it is.
-            if (giveRegion.regionName == "Inaccessible")
+            if (giveRegion != null && giveRegion.regionName == "Inaccessible")
             {
                 Debug.LogWarning(_room.name + " has no regions declared.");
                 return Vector3.zero;
@@ -67,7 +68,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 
             // A region with no nodes cannot host the room, so unlike the Inaccessible case the
             // room is deleted before zero is returned.
-            if (giveRegion.associatedNodes.Count < 1)
+            if (giveRegion != null && giveRegion.associatedNodes.Count < 1)
             {
                 if (LevelGeneration.Instance.DebugMessages)
                 {
@@ -82,7 +83,7 @@ namespace Solnelix.LevelGenerationTool.Generation
             int iterationCount = 0;
             // Each region node is a candidate, and only nodes that pass the optional coordinate
             // filter and both free-run scans are kept.
-            for (int ix = 0; ix < giveRegion.associatedNodes.Count; ix++)
+            for (int ix = 0; giveRegion != null && ix < giveRegion.associatedNodes.Count; ix++)
             {
                 successCase = false;
 
@@ -390,8 +391,8 @@ namespace Solnelix.LevelGenerationTool.Generation
                 activeRoom.RegionNode = _regionNodes[randomNodeID];
 
                 // A bottom stair piece is refused when the cell directly below its region node
-                // belongs to the stairs region. The y - 1 >= 0 guard keeps the lookup from going
-                // below floor 0.
+                // belongs to the stairs region; that node is dropped like any failed one. The
+                // y - 1 >= 0 guard keeps the lookup from going below floor 0.
                 if (_room.StairsType == StairStructure.Bottom)
                 {
                     int stairsID = RegionManager.Instance.StairsRegionID;
@@ -400,6 +401,8 @@ namespace Solnelix.LevelGenerationTool.Generation
                     {
                         if (RegionManager.Instance.CheckNodeForRegion(new Vector3(activeRoom.RegionNode.x, activeRoom.RegionNode.y - 1, activeRoom.RegionNode.z), stairsID, -1))
                         {
+                            nodeIterationListIndices.RemoveAt(randomRegionNode);
+                            i--;
                             continue;
                         }
                     }
@@ -793,8 +796,9 @@ namespace Solnelix.LevelGenerationTool.Generation
         }
 
         /// <summary>
-        /// Looks for any room whose name contains this room's name within a diamond of Manhattan
-        /// radius SeparationRadius around the region node, on the same floor only. x walks from the
+        /// Looks for any other room whose name contains this room's name within a diamond of
+        /// Manhattan radius SeparationRadius around the region node, on the same floor only; the
+        /// room's own cells, already occupied when it has doors, are passed over. x walks from the
         /// radius down to 0 while the z span widens by one each step, and both +x and -x are
         /// checked. With radius 2 the offsets are (±2, 0), then (±1, -1..1), then (0, -2..2). Cells
         /// outside the ship are skipped.
@@ -811,7 +815,8 @@ namespace Solnelix.LevelGenerationTool.Generation
                 {
                     if (CheckBoundariesLG.NodeWithinShipBounds(new Vector3(_room.RegionNode.x + x, _room.RegionNode.y, _room.RegionNode.z + y)))
                     {
-                        if (LevelGeneration.Instance.nodeData[(int)(_room.RegionNode.x + x)][(int)_room.RegionNode.y][(int)(_room.RegionNode.z + y)].nodeRoom != null)
+                        if (LevelGeneration.Instance.nodeData[(int)(_room.RegionNode.x + x)][(int)_room.RegionNode.y][(int)(_room.RegionNode.z + y)].nodeRoom != null &&
+                            LevelGeneration.Instance.nodeData[(int)(_room.RegionNode.x + x)][(int)_room.RegionNode.y][(int)(_room.RegionNode.z + y)].nodeRoom != _room)
                         {
                             if (LevelGeneration.Instance.nodeData[(int)(_room.RegionNode.x + x)][(int)_room.RegionNode.y][(int)(_room.RegionNode.z + y)].nodeRoom.name.Contains(roomClassName))
                             {
@@ -822,7 +827,8 @@ namespace Solnelix.LevelGenerationTool.Generation
 
                     if (CheckBoundariesLG.NodeWithinShipBounds(new Vector3(_room.RegionNode.x - x, _room.RegionNode.y, _room.RegionNode.z + y)))
                     {
-                        if (LevelGeneration.Instance.nodeData[(int)(_room.RegionNode.x - x)][(int)_room.RegionNode.y][(int)(_room.RegionNode.z + y)].nodeRoom != null)
+                        if (LevelGeneration.Instance.nodeData[(int)(_room.RegionNode.x - x)][(int)_room.RegionNode.y][(int)(_room.RegionNode.z + y)].nodeRoom != null &&
+                            LevelGeneration.Instance.nodeData[(int)(_room.RegionNode.x - x)][(int)_room.RegionNode.y][(int)(_room.RegionNode.z + y)].nodeRoom != _room)
                         {
                             if (LevelGeneration.Instance.nodeData[(int)(_room.RegionNode.x - x)][(int)_room.RegionNode.y][(int)(_room.RegionNode.z + y)].nodeRoom.name.Contains(roomClassName))
                             {
