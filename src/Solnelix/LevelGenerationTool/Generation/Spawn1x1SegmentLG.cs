@@ -7,7 +7,7 @@
  * DetermineSegmentRotation turns the instance and moves its pivot so it still covers the target
  * cell, and the covered cells are then marked in nodeData. If the piece has doors and no corridor
  * path can be found for them, it is destroyed and replaced by a walled piece that takes over its
- * transform and cells.
+ * transform and cells; with no walled piece of its shape, the cell is left empty.
  */
 using Solnelix.LevelGenerationTool.LevelSettings;
 using Solnelix.LevelGenerationTool.Regions;
@@ -337,7 +337,7 @@ namespace Solnelix.LevelGenerationTool.Generation
                         else if ((nodeChecks[4] == roomType && nodeChecks[7] == roomType && nodeChecks[1] != RoomStructure.Inaccessible && nodeChecks[5] != RoomStructure.Inaccessible && nodeChecks[6] != RoomStructure.Inaccessible) ||
                             (nodeChecks[4] == roomType && nodeChecks[5] == roomType && nodeChecks[2] != RoomStructure.Inaccessible && nodeChecks[7] != RoomStructure.Inaccessible && nodeChecks[6] != RoomStructure.Inaccessible) ||
                             (nodeChecks[5] == roomType && nodeChecks[6] == roomType && nodeChecks[0] != RoomStructure.Inaccessible && nodeChecks[7] != RoomStructure.Inaccessible && nodeChecks[4] != RoomStructure.Inaccessible) ||
-                            (nodeChecks[6] == roomType && nodeChecks[7] == roomType && nodeChecks[3] != RoomStructure.Inaccessible && nodeChecks[5] != RoomStructure.Inaccessible && nodeChecks[3] != RoomStructure.Inaccessible))
+                            (nodeChecks[6] == roomType && nodeChecks[7] == roomType && nodeChecks[3] != RoomStructure.Inaccessible && nodeChecks[5] != RoomStructure.Inaccessible && nodeChecks[4] != RoomStructure.Inaccessible))
                         {
                             roomObject = RoomOfConnectionType(ConnectorType.TJunctionPlatform);
                         }
@@ -595,6 +595,17 @@ namespace Solnelix.LevelGenerationTool.Generation
                                         break;
                                 }
 
+                                // With no walled piece of this shape (an end piece has none, or the
+                                // prefab is missing) the cell stays empty, as when the first choice
+                                // finds no prefab: the original, whose appendages were never saved,
+                                // is removed, and the failed path check already freed its cell.
+                                if (_roomObject == null)
+                                {
+                                    Object.DestroyImmediate(currentRoom.gameObject);
+                                    roomsInUse.RemoveAt(roomsInUse.Count - 1);
+                                    return;
+                                }
+
                                 // The new piece is added last, so the original sits at Count - 2
                                 // when it is removed below.
                                 roomsInUse.Add(_roomObject.GetComponent<Room>());
@@ -764,7 +775,7 @@ namespace Solnelix.LevelGenerationTool.Generation
             if ((nodeChecks[4] == roomType && nodeChecks[7] == roomType && nodeChecks[1] != RoomStructure.Inaccessible && nodeChecks[5] != RoomStructure.Inaccessible && nodeChecks[6] != RoomStructure.Inaccessible) ||
                             (nodeChecks[4] == roomType && nodeChecks[5] == roomType && nodeChecks[2] != RoomStructure.Inaccessible && nodeChecks[7] != RoomStructure.Inaccessible && nodeChecks[6] != RoomStructure.Inaccessible) ||
                             (nodeChecks[5] == roomType && nodeChecks[6] == roomType && nodeChecks[0] != RoomStructure.Inaccessible && nodeChecks[7] != RoomStructure.Inaccessible && nodeChecks[4] != RoomStructure.Inaccessible) ||
-                            (nodeChecks[6] == roomType && nodeChecks[7] == roomType && nodeChecks[3] != RoomStructure.Inaccessible && nodeChecks[5] != RoomStructure.Inaccessible && nodeChecks[3] != RoomStructure.Inaccessible))
+                            (nodeChecks[6] == roomType && nodeChecks[7] == roomType && nodeChecks[3] != RoomStructure.Inaccessible && nodeChecks[5] != RoomStructure.Inaccessible && nodeChecks[4] != RoomStructure.Inaccessible))
             {
                 if (skipDoors)
                 {
@@ -989,8 +1000,8 @@ namespace Solnelix.LevelGenerationTool.Generation
                 case 2:
 
                     // Straights along x take 0° or 180° depending on whether the top neighbour is
-                    // in _regionIDs; straights along z take 270° or 90° depending on the right
-                    // neighbour.
+                    // in _regionIDs; straights along z take 90° or 270° depending on the right
+                    // neighbour, so the side facing +z at 0° turns to the neighbour outside.
                     if (_ns[0] == _rt && _ns[1] == _rt)
                     {
                         if (!RegionManager.Instance.CheckNodeForRegion(new Vector3(regionNode.x, regionNode.y, regionNode.z + 1), _regionIDs))
@@ -1006,11 +1017,11 @@ namespace Solnelix.LevelGenerationTool.Generation
                     {
                         if (!RegionManager.Instance.CheckNodeForRegion(new Vector3(regionNode.x + 1, regionNode.y, regionNode.z), _regionIDs))
                         {
-                            _room.transform.RotateAround(Vector3.zero, Vector3.up, 270f);
+                            _room.transform.RotateAround(Vector3.zero, Vector3.up, 90f);
                         }
                         else
                         {
-                            _room.transform.RotateAround(Vector3.zero, Vector3.up, 90f);
+                            _room.transform.RotateAround(Vector3.zero, Vector3.up, 270f);
                         }
                     }
                     else if (_ns[1] == _rt && _ns[3] == _rt)
@@ -1222,16 +1233,16 @@ namespace Solnelix.LevelGenerationTool.Generation
                     break;
             }
 
-            // Quarter turns 0 to 3 taken from the yaw; for example 270° gives 3. The bounds code
-            // and the replacement piece read this value.
+            // Quarter turns 0 to 3 taken from the yaw, rounded to the nearest; for example 270° gives
+            // 3, and 359.99° gives 0. The bounds code and the replacement piece read this value.
             if (_room.GetComponent<Room>())
-                _room.GetComponent<Room>().rotationQuadrant = (int)(_room.transform.rotation.eulerAngles.y / 90f);
+                _room.GetComponent<Room>().rotationQuadrant = Mathf.RoundToInt(_room.transform.rotation.eulerAngles.y / 90f) % 4;
 
             // Moves the pivot to the corner the turned footprint needs. Unity's +90° yaw maps +x
             // to -z, so a piece spanning x 0..1 and z 0..1 would span z -1..0, and one cell added
             // in z restores it. A 180° turn needs one cell added in both x and z; a 270° turn
             // needs one in x.
-            switch ((int)(_room.transform.rotation.eulerAngles.y / 90f))
+            switch (Mathf.RoundToInt(_room.transform.rotation.eulerAngles.y / 90f) % 4)
             {
                 case 0:
                     _room.transform.position = new Vector3((_node.x) * LevelSettings.Settings.CuboidDim.x, _node.y *
