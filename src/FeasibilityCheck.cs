@@ -81,8 +81,7 @@ public class FeasibilityCheck : MonoBehaviour
         // Seven floors, 0 to 6, so only heights below 70 have a list.
         for (int z = 0; z < 7; z++)
         {
-            List2D temp = new List2D();
-            roomList.Add(temp);
+            roomList.Add(new List2D());
         }
 
         loadListFloors(RoomParent);
@@ -116,10 +115,9 @@ public class FeasibilityCheck : MonoBehaviour
         // added to pathNodes a second time.
         findNextRoom(currentNode, (int)currentNode.Node.y);
 
-        GWPathNode temp = new GWPathNode(startTemp, null);
         // Relinking to a node at the start room's unshifted first node gives traceback its stop,
         // since that loop ends on a node equal to RoomNodes[0].
-        currentNode.PreviousNode = temp;
+        currentNode.PreviousNode = new GWPathNode(startTemp, null);
         nextRoomNode(currentNode, (int)currentNode.Node.y);
 
         failsafe = 0;
@@ -483,8 +481,7 @@ public class FeasibilityCheck : MonoBehaviour
 
     float GetEuclidianDistance(Vector3 current, Vector3 goal)
     {
-        float temp = Mathf.Sqrt(Mathf.Pow(goal.x - current.x, 2) + Mathf.Pow(goal.y - current.y, 2) + Mathf.Pow(goal.z - current.z, 2));
-        return temp;
+        return Mathf.Sqrt(Mathf.Pow(goal.x - current.x, 2) + Mathf.Pow(goal.y - current.y, 2) + Mathf.Pow(goal.z - current.z, 2));
     }
 
     /// <summary>
