@@ -18,9 +18,9 @@ namespace Solnelix.LevelGenerationTool.Generation {
             // At rotation 0 the minimum is the negated pivot, and y never changes with rotation.
             // Example: GridSize (4,1,3) and pivot (1,0,2) give (-1,0,-2) at rotation 0, (-2,0,-3)
             // at 1, (-3,0,-1) at 2 and (-1,0,-1) at 3.
-            int yDim = (int)-_roomNode.x;
-            int yFloor = (int)-_roomNode.y;
-            int yDeep = (int)-_roomNode.z;
+            int minX = (int)-_roomNode.x;
+            int minY = (int)-_roomNode.y;
+            int minZ = (int)-_roomNode.z;
 
             switch (_room.rotationQuadrant)
             {
@@ -33,16 +33,16 @@ namespace Solnelix.LevelGenerationTool.Generation {
                 case 0:
                     break;
                 case 1:
-                    yDim = (int)-_roomNode.z;
-                    yDeep = (int)(_roomNode.x - _room.GridSize.x);
+                    minX = (int)-_roomNode.z;
+                    minZ = (int)(_roomNode.x - _room.GridSize.x);
                     break;
                 case 2:
-                    yDim = (int)(_roomNode.x - _room.GridSize.x);
-                    yDeep = (int)(_roomNode.z - _room.GridSize.z);
+                    minX = (int)(_roomNode.x - _room.GridSize.x);
+                    minZ = (int)(_roomNode.z - _room.GridSize.z);
                     break;
                 case 3:
-                    yDim = (int)(_roomNode.z - _room.GridSize.z);
-                    yDeep = (int)-_roomNode.x;
+                    minX = (int)(_roomNode.z - _room.GridSize.z);
+                    minZ = (int)-_roomNode.x;
                     break;
                 // An unknown quadrant logs a message, deletes the room and still returns the
                 // unrotated offsets computed above.
@@ -52,7 +52,7 @@ namespace Solnelix.LevelGenerationTool.Generation {
                     break;
             }
 
-            return new Vector3(yDim, yFloor, yDeep);
+            return new Vector3(minX, minY, minZ);
         }
 
         // this is the furthest +x/+y/+z north east south west relative to world position of this room
@@ -63,9 +63,9 @@ namespace Solnelix.LevelGenerationTool.Generation {
             // swapped at rotations 1 and 3. The example pivot gives (3,1,1) at rotation 0, (1,1,1)
             // at 1, (1,1,2) at 2 and (2,1,3) at 3. These maxima are exclusive, as NodeOutwithRoom
             // treats them.
-            int yDim = (int)(_room.GridSize.x - _roomNode.x);
-            int yFloor = (int)(_room.GridSize.y - _roomNode.y);
-            int yDeep = (int)(_room.GridSize.z - _roomNode.z);
+            int maxX = (int)(_room.GridSize.x - _roomNode.x);
+            int maxY = (int)(_room.GridSize.y - _roomNode.y);
+            int maxZ = (int)(_room.GridSize.z - _roomNode.z);
 
             switch (_room.rotationQuadrant)
             {
@@ -78,16 +78,16 @@ namespace Solnelix.LevelGenerationTool.Generation {
                 case 0:
                     break;
                 case 1:
-                    yDim = (int)(_room.GridSize.z - _roomNode.z);
-                    yDeep = (int)_roomNode.x;
+                    maxX = (int)(_room.GridSize.z - _roomNode.z);
+                    maxZ = (int)_roomNode.x;
                     break;
                 case 2:
-                    yDim = (int)_roomNode.x;
-                    yDeep = (int)_roomNode.z;
+                    maxX = (int)_roomNode.x;
+                    maxZ = (int)_roomNode.z;
                     break;
                 case 3:
-                    yDim = (int)_roomNode.z;
-                    yDeep = (int)(_room.GridSize.x - _roomNode.x);
+                    maxX = (int)_roomNode.z;
+                    maxZ = (int)(_room.GridSize.x - _roomNode.x);
                     break;
                 default:
                     Debug.Log("MaxInitBounds: " + _room.name + " has an invalid rotation.");
@@ -95,7 +95,7 @@ namespace Solnelix.LevelGenerationTool.Generation {
                     break;
             }
 
-            return new Vector3(yDim, yFloor, yDeep);
+            return new Vector3(maxX, maxY, maxZ);
         }
 
         /// <summary>
