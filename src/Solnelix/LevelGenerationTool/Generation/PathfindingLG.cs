@@ -325,7 +325,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 
             //Path found
             int path = 0;
-            Vector3 lastMag = currentNode.Position;
+            Vector3 lastPosition = currentNode.Position;
             // Walks the PreviousNode chain from the reached node back to the node whose
             // DistanceCovered is 0, handling that node too before the break below.
             while (currentNode.DistanceCovered >= 0)
@@ -353,10 +353,10 @@ namespace Solnelix.LevelGenerationTool.Generation
                     LevelGeneration.Instance.nodeData[(int)nodeToAdd.x][(int)nodeToAdd.y][(int)nodeToAdd.z].occupied = true;
                     LevelGeneration.Instance.nodeData[(int)nodeToAdd.x][(int)nodeToAdd.y][(int)nodeToAdd.z].nodeType = _pathType;
 
-                    // When this cell's y differs from lastMag.y, the cell walked just before it,
+                    // When this cell's y differs from lastPosition.y, the cell walked just before it,
                     // two blocks of xJump by yJump by zJump cells are flagged in nodeYAccess, one
-                    // starting at this cell and one starting at lastMag.
-                    if (lastMag.y != nodeToAdd.y)
+                    // starting at this cell and one starting at lastPosition.
+                    if (lastPosition.y != nodeToAdd.y)
                     {
                         for (int x = 0; x < xJump; x++)
                         {
@@ -365,7 +365,7 @@ namespace Solnelix.LevelGenerationTool.Generation
                                 for (int z = 0; z < zJump; z++)
                                 {
                                     nodeYAccess[(int)nodeToAdd.x + x, (int)nodeToAdd.y + y, (int)nodeToAdd.z + z] = true;
-                                    nodeYAccess[(int)lastMag.x + x, (int)lastMag.y + y, (int)lastMag.z + z] = true;
+                                    nodeYAccess[(int)lastPosition.x + x, (int)lastPosition.y + y, (int)lastPosition.z + z] = true;
                                 }
                             }
                         }
@@ -385,7 +385,7 @@ namespace Solnelix.LevelGenerationTool.Generation
                     path++;
                 }
 
-                lastMag = nodeToAdd;
+                lastPosition = nodeToAdd;
 
                 if (currentNode.DistanceCovered == 0)
                     break;
