@@ -21,7 +21,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 			List< DoorData > connectionsList = _connectionsList;
 			List< DoorSpawnInfo > doorsList = _doorsList;
 			List< DoorSpawnInfo > usedDoors = _usedDoors;
-			DoorSpawnInfo doorbr = null;
+			DoorSpawnInfo door = null;
 			
 			for( int i = 0; i < connectionsList.Count; i++ ) {
 				if( connectionsList[ i ].spawnDoor ) {
@@ -45,10 +45,10 @@ namespace Solnelix.LevelGenerationTool.Generation
 							connectionsList[ i ].floor,
 							connectionsList[ i ].z ), Quaternion.identity) as DoorSpawnInfo );
 					
-					doorbr = usedDoors[ usedDoors.Count - 1 ];
+					door = usedDoors[ usedDoors.Count - 1 ];
 
-					doorbr.transform.parent = _doorParent.transform;
-					doorbr.name = doorbr.name.Substring( 0, doorbr.name.Length - 7 ) + " (" + i + ")";
+					door.transform.parent = _doorParent.transform;
+					door.name = door.name.Substring( 0, door.name.Length - 7 ) + " (" + i + ")";
 
 					// all rotations between the base and attached rooms minus an offset for rotating a room
 					// door rotation must be shifted
@@ -66,7 +66,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 						connectionsList[ i ].rotationQuadrant * 90.0f;
 
 					// Create a rotation vector from the shifted values
-					doorbr.transform.rotation = Quaternion.Euler( new Vector3( 0.0f, angle, 0.0f ) );
+					door.transform.rotation = Quaternion.Euler( new Vector3( 0.0f, angle, 0.0f ) );
 				}
 			}
 		}
