@@ -132,7 +132,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 				}
 			}
 			// Converts the quadrant to degrees, so quadrant 2 returns 180.
-			result = (int)(_corridor.rotationQuadrant * 90);
+			result = _corridor.rotationQuadrant * 90;
 
 			return result;
 		}
