@@ -37,7 +37,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 			int choice = 0;
 			// Ten shafts are always attempted; stairCounter holds, per shaft, the height where its
 			// top is placed.
-			int stairwells = 10; 
+			int stairwells = Settings.TotalStairwells; 
 			// used to run through the stair spawning
 			int[] stairCounter = new int[ stairwells ];
 			int stairShaftCounter = 0;
