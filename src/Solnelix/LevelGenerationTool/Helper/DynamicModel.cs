@@ -138,22 +138,22 @@ namespace Solnelix.LevelGenerationTool.Helper {
 				if (_trans.GetComponent<MeshRenderer> ()) {
 					MeshFilter filter = sceneTrans.GetComponent<MeshFilter> ();
 					MeshRenderer renderer = sceneTrans.GetComponent<MeshRenderer> ();
-					MeshRenderer modelRenderer = (_trans.GetComponent<MeshRenderer>() as MeshRenderer);
+					MeshRenderer modelRenderer = _trans.GetComponent<MeshRenderer>();
 					if (filter == null) {
-						filter = sceneTrans.gameObject.AddComponent<MeshFilter>() as MeshFilter;
+						filter = sceneTrans.gameObject.AddComponent<MeshFilter>();
 					}
 					if (renderer == null) {
-						renderer = sceneTrans.gameObject.AddComponent<MeshRenderer>() as MeshRenderer;
+						renderer = sceneTrans.gameObject.AddComponent<MeshRenderer>();
 						renderer.sharedMaterials = modelRenderer.sharedMaterials;
 					} else if (!useCustomMaterials) {
 						renderer.sharedMaterials = modelRenderer.sharedMaterials;
 					}
-					filter.sharedMesh = (_trans.GetComponent<MeshFilter>() as MeshFilter).sharedMesh;
+					filter.sharedMesh = _trans.GetComponent<MeshFilter>().sharedMesh;
 				} else if (_trans.GetComponent<SkinnedMeshRenderer>()) {
-					SkinnedMeshRenderer modelRenderer = (_trans.GetComponent<SkinnedMeshRenderer>() as SkinnedMeshRenderer);
+					SkinnedMeshRenderer modelRenderer = _trans.GetComponent<SkinnedMeshRenderer>();
 					SkinnedMeshRenderer renderer = sceneTrans.GetComponent<SkinnedMeshRenderer>();
 					if (renderer == null) {
-						renderer = sceneTrans.gameObject.AddComponent<SkinnedMeshRenderer>() as SkinnedMeshRenderer;
+						renderer = sceneTrans.gameObject.AddComponent<SkinnedMeshRenderer>();
 						renderer.sharedMaterials = modelRenderer.sharedMaterials;
 					} else if (!useCustomMaterials) {
 						renderer.sharedMaterials = modelRenderer.sharedMaterials;
@@ -436,15 +436,15 @@ namespace Solnelix.LevelGenerationTool.Helper {
 				if (sceneTrans != null && sceneTrans != transform) {
 					Mesh mesh = GetMeshFromRenderer(modelTrans[mIndex]);
 					if (mesh != null) {
-						MeshCollider[] colliders = (sceneTrans.GetComponents<MeshCollider>() as MeshCollider[]);
+						MeshCollider[] colliders = sceneTrans.GetComponents<MeshCollider>();
 						MeshCollider collider = null;
 						// Ignore what we think it should be, and base it on the shared mesh of the collider
 						for (int i = 0; i < colliders.Length; ++i) {
-							if ((colliders[i] as MeshCollider).sharedMesh == null) {
+							if (colliders[i].sharedMesh == null) {
 								collider = colliders[i];
 								break;
 							}
-							if ((colliders[i] as MeshCollider).sharedMesh == mesh) {
+							if (colliders[i].sharedMesh == mesh) {
 								collider = colliders[i];
 								break;
 							}
@@ -476,9 +476,9 @@ namespace Solnelix.LevelGenerationTool.Helper {
 		/// </summary>
 		private Mesh GetMeshFromRenderer(Transform _renderer) {
 			if (_renderer.GetComponent<SkinnedMeshRenderer>() != null) {
-				return (_renderer.GetComponent<SkinnedMeshRenderer>() as SkinnedMeshRenderer).sharedMesh;
+				return _renderer.GetComponent<SkinnedMeshRenderer>().sharedMesh;
 			} else if (_renderer.GetComponent<MeshRenderer>() != null) {
-				MeshFilter filter = _renderer.GetComponent<MeshFilter>() as MeshFilter;
+				MeshFilter filter = _renderer.GetComponent<MeshFilter>();
 				if (filter != null) {
 					return filter.sharedMesh;
 				}
