@@ -403,7 +403,7 @@ namespace Solnelix.LevelGenerationTool.Helper
                         }
                         // Mirrored sources get their triangle winding reversed in MergeMeshInto,
                         // so their faces still point outward after merging.
-                        MergeMeshInto(meshFilter.sharedMesh, ((Renderer)mr).sharedMaterials, worldMat * meshFilter.transform.localToWorldMatrix, vertices3duplicated, normals, vertices2duplicated, uv2, tangents, subMeshIndices, flipNum%2 == 0 ? false : true);
+                        MergeMeshInto(meshFilter.sharedMesh, mr.sharedMaterials, worldMat * meshFilter.transform.localToWorldMatrix, vertices3duplicated, normals, vertices2duplicated, uv2, tangents, subMeshIndices, flipNum%2 == 0 ? false : true);
                         
                         // Sources are hidden, not destroyed, so they can be turned back on.
                         // _parent stays active even if it was one of the inputs.

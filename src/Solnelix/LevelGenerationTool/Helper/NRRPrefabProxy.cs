@@ -72,7 +72,7 @@ namespace Solnelix.LevelGenerationTool.Helper {
 		private static GameObject returnObj;
 
 		private GameObject SpawnPrefabGO(GameObject _go) {
-			returnObj = Instantiate(_go, transform.position, transform.rotation) as GameObject;
+			returnObj = Instantiate(_go, transform.position, transform.rotation);
 			returnObj.transform.parent = transform.parent;
 			// Instantiate appends "(Clone)", seven characters, to the name; those are replaced
 			// with " (Switched)".

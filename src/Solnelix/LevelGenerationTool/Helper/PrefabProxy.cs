@@ -86,7 +86,7 @@ namespace Solnelix.LevelGenerationTool.Helper {
 		}
 
 		private GameObject SpawnPrefabGO(GameObject _go) {
-			returnObj = (GameObject)GameObject.Instantiate(_go, this.transform.position, this.transform.rotation) as GameObject;
+			returnObj = GameObject.Instantiate(_go, this.transform.position, this.transform.rotation);
 			returnObj.transform.parent = this.transform.parent;
 			// Drops the 7-character "(Clone)" suffix that Instantiate appends, so "Door(Clone)"
 			// becomes "Door (Switched)".

@@ -529,7 +529,7 @@ namespace Solnelix.LevelGenerationTool.Items
 			// scale; the rotation is turned by this object's rotation.
 			Vector3 spawnRot = GetSpawnRotation(_collection, _item);
 			// actually instantiate it
-			newObject = Instantiate(_newObject, transform.TransformPoint(returnPos), transform.rotation * Quaternion.Euler(spawnRot)) as GameObject;
+			newObject = Instantiate(_newObject, transform.TransformPoint(returnPos), transform.rotation * Quaternion.Euler(spawnRot));
 
 			// finally set the name of it (by removing the 'clone' from the end and adding the name of the collection)
 			string oldName = newObject.name.Substring(0, newObject.name.Length - 7);

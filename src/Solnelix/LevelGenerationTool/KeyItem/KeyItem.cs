@@ -337,7 +337,7 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 				// Each copy is renamed to its template's name because the dictionary keys and the
 				// existing-item match use that name, and Unity adds a suffix to instantiated
 				// names.
-				actualItems[i] = ((GameObject)Instantiate(keyItems[i].gameObject)).GetComponent<KeyItem>();
+				actualItems[i] = Instantiate(keyItems[i].gameObject).GetComponent<KeyItem>();
 				actualItems[i].name = keyItems[i].name;
 				actualItems[i].RandomizeCount();
 			}
@@ -453,7 +453,7 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 
 			if (_spawnPosition != null)
 			{
-				GameObject _newItem = (GameObject)GameObject.Instantiate(_item.gameObject);
+				GameObject _newItem = GameObject.Instantiate(_item.gameObject);
 				// The new item is parented under the placeholder while ResetTransform runs, then
 				// moved up to the placeholder's parent.
 				_newItem.transform.parent = _spawnPosition.transform;
