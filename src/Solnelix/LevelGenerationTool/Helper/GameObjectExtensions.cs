@@ -326,15 +326,13 @@ namespace Solnelix.LevelGenerationTool.Helper
         /// <returns>-Combined sharedMesh.</returns>
         public static Mesh CombineMeshes(List<MeshRenderer> _meshRenderers, GameObject _parent)
         {
-            // Despite its name, the array holds MeshRenderers; each one's MeshFilter is fetched
-            // below.
-            var _meshFilters    = _meshRenderers.ToArray();
+            var renderers       = _meshRenderers.ToArray();
             int vertices        = 0;
             int total           = 0;
 
-            if(_meshFilters != null && _meshFilters.Length > 0)
+            if(renderers != null && renderers.Length > 0)
             {
-                foreach(MeshRenderer mr in _meshFilters)
+                foreach(MeshRenderer mr in renderers)
                 {
                     MeshFilter meshFilter = mr.gameObject.GetComponent<MeshFilter>();
                     if(meshFilter != null && meshFilter.sharedMesh != null)
@@ -365,17 +363,17 @@ namespace Solnelix.LevelGenerationTool.Helper
             // place under _parent.
             Matrix4x4 worldMat  = _parent.transform.worldToLocalMatrix;
 
-            List<Vector3>   vertices3duplicated     = new List<Vector3>();
+            List<Vector3>   combinedVertices        = new List<Vector3>();
             List<Vector3>   normals                 = new List<Vector3>();
-            List<Vector2>   vertices2duplicated     = new List<Vector2>();
+            List<Vector2>   uv                      = new List<Vector2>();
             List<Vector2>   uv2                     = new List<Vector2>();
             List<Vector4>   tangents                = new List<Vector4>();
             Dictionary<Material, List<int>> subMeshIndices = new Dictionary<Material, List<int>>();
 
 
-            if(_meshFilters != null && _meshFilters.Length > 0)
+            if(renderers != null && renderers.Length > 0)
             {
-                foreach(MeshRenderer mr in _meshFilters)
+                foreach(MeshRenderer mr in renderers)
                 {
                     MeshFilter meshFilter = mr.gameObject.GetComponent<MeshFilter>();
                     if(meshFilter != null && meshFilter.sharedMesh != null)
@@ -403,7 +401,7 @@ namespace Solnelix.LevelGenerationTool.Helper
                         }
                         // Mirrored sources get their triangle winding reversed in MergeMeshInto,
                         // so their faces still point outward after merging.
-                        MergeMeshInto(meshFilter.sharedMesh, mr.sharedMaterials, worldMat * meshFilter.transform.localToWorldMatrix, vertices3duplicated, normals, vertices2duplicated, uv2, tangents, subMeshIndices, flipNum%2 == 0 ? false : true);
+                        MergeMeshInto(meshFilter.sharedMesh, mr.sharedMaterials, worldMat * meshFilter.transform.localToWorldMatrix, combinedVertices, normals, uv, uv2, tangents, subMeshIndices, flipNum%2 == 0 ? false : true);
                         
                         // Sources are hidden, not destroyed, so they can be turned back on.
                         // _parent stays active even if it was one of the inputs.
@@ -423,29 +421,29 @@ namespace Solnelix.LevelGenerationTool.Helper
             }
 
             // Vertices must be set before the triangles that index them.
-            combined.vertices = vertices3duplicated.ToArray();
+            combined.vertices = combinedVertices.ToArray();
             // Each set a source supplied is padded with zeros for the sources after the last one
             // that had it, so it holds one entry per vertex.
             if(tangents.Count > 0)
             {
-                tangents.AddRange(new Vector4[vertices3duplicated.Count - tangents.Count]);
+                tangents.AddRange(new Vector4[combinedVertices.Count - tangents.Count]);
             }
             combined.tangents = tangents.ToArray();
 
             // Normals and UV sets are assigned only when at least one source supplied them.
             if(normals.Count > 0)
             {   
-                normals.AddRange(new Vector3[vertices3duplicated.Count - normals.Count]);
+                normals.AddRange(new Vector3[combinedVertices.Count - normals.Count]);
                 combined.normals = normals.ToArray();
             }   
-            if(vertices2duplicated.Count > 0)
+            if(uv.Count > 0)
             {
-                vertices2duplicated.AddRange(new Vector2[vertices3duplicated.Count - vertices2duplicated.Count]);
-                combined.uv = vertices2duplicated.ToArray();
+                uv.AddRange(new Vector2[combinedVertices.Count - uv.Count]);
+                combined.uv = uv.ToArray();
             }
             if(uv2.Count > 0)
             {
-                uv2.AddRange(new Vector2[vertices3duplicated.Count - uv2.Count]);
+                uv2.AddRange(new Vector2[combinedVertices.Count - uv2.Count]);
                 combined.uv2 = uv2.ToArray();
             }
     
@@ -463,7 +461,7 @@ namespace Solnelix.LevelGenerationTool.Helper
                 combined.SetTriangles(subMeshIndices[mat].ToArray(), index++);
             }
 
-            if(_meshFilters != null && _meshFilters.Length > 0)
+            if(renderers != null && renderers.Length > 0)
             {
                 // Reuses a MeshRenderer and MeshFilter already on _parent, and adds them only when
                 // they are missing.
@@ -530,33 +528,33 @@ namespace Solnelix.LevelGenerationTool.Helper
 
             //Adjust the normals
             Quaternion q            = Quaternion.LookRotation(transformMatrix.GetColumn(2), transformMatrix.GetColumn(1));
-            var normalsAndTangents  = meshToMerge.normals;
-            if (normalsAndTangents != null && normalsAndTangents.Length > 0)
+            var meshNormals         = meshToMerge.normals;
+            if (meshNormals != null && meshNormals.Length > 0)
             {
-                for (int i = 0; i < normalsAndTangents.Length; ++i)
+                for (int i = 0; i < meshNormals.Length; ++i)
                 {
                     // Normals are turned by the rotation read from the matrix's forward and up
                     // columns, so scale never stretches them.
-                    normalsAndTangents[i] = q * normalsAndTangents[i];
+                    meshNormals[i] = q * meshNormals[i];
                 }
                 normals.AddRange(new Vector3[vertexOffset - normals.Count]);
-                normals.AddRange(normalsAndTangents);
+                normals.AddRange(meshNormals);
             }
 
             //Add the uv buffers
-            var vertices2duplicated = meshToMerge.uv;
+            var meshUVs = meshToMerge.uv;
             // A mesh without this UV set adds nothing to the buffer.
-            if (vertices2duplicated != null && vertices2duplicated.Length > 0)
+            if (meshUVs != null && meshUVs.Length > 0)
             {
                 uv1s.AddRange(new Vector2[vertexOffset - uv1s.Count]);
-                uv1s.AddRange(vertices2duplicated);
+                uv1s.AddRange(meshUVs);
             }
 
-            vertices2duplicated = meshToMerge.uv2;
-            if (vertices2duplicated != null && vertices2duplicated.Length > 0)
+            meshUVs = meshToMerge.uv2;
+            if (meshUVs != null && meshUVs.Length > 0)
             {
                 uv2s.AddRange(new Vector2[vertexOffset - uv2s.Count]);
-                uv2s.AddRange(vertices2duplicated);
+                uv2s.AddRange(meshUVs);
             }
 
             // Material slot i draws submesh i. Slots past subMeshCount are ignored, and triangles
