@@ -198,8 +198,8 @@ namespace Solnelix.LevelGenerationTool.Items
 					if (spawnItem == null)
 					{
 						Debug.LogWarning("here");
-						GameObject ab = new GameObject();
-						ab.name = "Empty_" + gameObject.name;
+						GameObject emptyObject = new GameObject();
+						emptyObject.name = "Empty_" + gameObject.name;
 					}
 					else if (spawnItem.itemSettings.forceMaxSpawnCount == true && spawnItem.itemSettings.spawnCount == spawnItem.itemSettings.maxSpawnCount)
 					{
@@ -235,13 +235,13 @@ namespace Solnelix.LevelGenerationTool.Items
 			if (_collection.settings.equalSpawnChance == false)
 			{
 				// make a list of all the objects' spawn chances
-				List<float> temp2 = new List<float>();
+				List<float> chances = new List<float>();
 				for (int j = 0; j < _collection.items.Count; j++)
 				{
-					temp2.Add(_collection.items[j].itemSettings.chance);
+					chances.Add(_collection.items[j].itemSettings.chance);
 				}
 				// then find a selection 
-				index = MathHelper.RandomSelection(temp2);
+				index = MathHelper.RandomSelection(chances);
 			}
 			// do have equal spawn chance
 			else
@@ -309,13 +309,13 @@ namespace Solnelix.LevelGenerationTool.Items
 				if (_collection.settings.equalSpawnZoneChance == false)
 				{
 					// make a list of all the objects' spawn chances
-					List<float> temp2 = new List<float>();
+					List<float> chances = new List<float>();
 					for (int j = 0; j < _collection.spawnZones.Count; j++)
 					{
-						temp2.Add(_collection.spawnZones[j].chance);
+						chances.Add(_collection.spawnZones[j].chance);
 					}
 					// then find a selection 
-					index = MathHelper.RandomSelection(temp2);
+					index = MathHelper.RandomSelection(chances);
 				}
 				// do have equal spawn chance
 				else
