@@ -506,13 +506,13 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 
 			// The chosen region only adds a +25 preference in CalculateSuitability. It does not
 			// limit which placeholders may win.
-			PrimaryRegionType _selectedCategory = regions[MathHelper.RandomSelection(_chances)];
+			PrimaryRegionType _selectedRegion = regions[MathHelper.RandomSelection(_chances)];
 
 			int _potentialCount = 0;
 
 			for (int i = 0; i < _spawnPositions.Count; i++)
 			{
-				float _positionScore = _spawnPositions[i].CalculateSuitability(_selectedCategory, _item, itemCounts, maxes);
+				float _positionScore = _spawnPositions[i].CalculateSuitability(_selectedRegion, _item, itemCounts, maxes);
 				if (_positionScore > 0)
 				{
 					_potentialCount++;
@@ -601,14 +601,14 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 
 		public static int GetTotal(Dictionary<string, int> _counts)
 		{
-			int _engineCount = 0;
+			int _total = 0;
 
 			foreach (KeyValuePair<string, int> _pair in _counts)
 			{
-				_engineCount += _pair.Value;
+				_total += _pair.Value;
 			}
 
-			return _engineCount;
+			return _total;
 		}
 	}
 }
