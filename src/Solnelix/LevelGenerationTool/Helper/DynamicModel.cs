@@ -394,11 +394,11 @@ namespace Solnelix.LevelGenerationTool.Helper {
 		}
 
 		private string ConvertStringListToString(List<string> _list) {
-			string removeProblem = string.Empty;
+			string path = string.Empty;
 			for (int i = 0; i < _list.Count; ++i) {
-				removeProblem += _list [i];
+				path += _list [i];
 			}
-			return removeProblem;
+			return path;
 		}
 
 		/// <summary>
