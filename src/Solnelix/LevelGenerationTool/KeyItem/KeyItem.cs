@@ -337,7 +337,7 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 				// Each copy is renamed to its template's name because the dictionary keys and the
 				// existing-item match use that name, and Unity adds a suffix to instantiated
 				// names.
-				actualItems[i] = ((GameObject)Instantiate(keyItems[i].gameObject)).GetComponent<KeyItem>();
+				actualItems[i] = Instantiate(keyItems[i].gameObject).GetComponent<KeyItem>();
 				actualItems[i].name = keyItems[i].name;
 				actualItems[i].RandomizeCount();
 			}
@@ -453,7 +453,7 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 
 			if (_spawnPosition != null)
 			{
-				GameObject _newItem = (GameObject)GameObject.Instantiate(_item.gameObject);
+				GameObject _newItem = GameObject.Instantiate(_item.gameObject);
 				// The new item is parented under the placeholder while ResetTransform runs, then
 				// moved up to the placeholder's parent.
 				_newItem.transform.parent = _spawnPosition.transform;
@@ -506,13 +506,13 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 
 			// The chosen region only adds a +25 preference in CalculateSuitability. It does not
 			// limit which placeholders may win.
-			PrimaryRegionType _selectedCategory = regions[MathHelper.RandomSelection(_chances)];
+			PrimaryRegionType _selectedRegion = regions[MathHelper.RandomSelection(_chances)];
 
 			int _potentialCount = 0;
 
 			for (int i = 0; i < _spawnPositions.Count; i++)
 			{
-				float _positionScore = _spawnPositions[i].CalculateSuitability(_selectedCategory, _item, itemCounts, maxes);
+				float _positionScore = _spawnPositions[i].CalculateSuitability(_selectedRegion, _item, itemCounts, maxes);
 				if (_positionScore > 0)
 				{
 					_potentialCount++;
@@ -601,14 +601,14 @@ namespace Solnelix.LevelGenerationTool.KeyItem
 
 		public static int GetTotal(Dictionary<string, int> _counts)
 		{
-			int _engineCount = 0;
+			int _total = 0;
 
 			foreach (KeyValuePair<string, int> _pair in _counts)
 			{
-				_engineCount += _pair.Value;
+				_total += _pair.Value;
 			}
 
-			return _engineCount;
+			return _total;
 		}
 	}
 }
