@@ -102,7 +102,7 @@ namespace Solnelix.LevelGenerationTool.RoomBuilding
 			Vector3 childNode = Vector3.zero;
 			bool[] unsuitableEdges = new bool[_room.roomExternalEdgeData.Count];
 
-			int re = 0;
+			int rotQuad = 0;
 			int edgeIndex = 0;
 
 			// reset bool array
@@ -119,16 +119,16 @@ namespace Solnelix.LevelGenerationTool.RoomBuilding
 				// The final quadrant is the edge's quadrant plus the room's, wrapped once: edge 3
 				// in a room at 2 gives 5, then 1. This stays in 0..3 only while both inputs are in
 				// 0..3. The result and regionNode are written back onto the room's own edge data.
-				re = appendageData.rotationQuadrant + _room.rotationQuadrant;
-				if (re >= 4)
+				rotQuad = appendageData.rotationQuadrant + _room.rotationQuadrant;
+				if (rotQuad >= 4)
 				{
-					re -= 4;
+					rotQuad -= 4;
 				}
-				appendageData.finalRotationQuadrant = re;
+				appendageData.finalRotationQuadrant = rotQuad;
 
 				edgeNode = appendageData.regionNode;
 
-				switch (re)
+				switch (rotQuad)
 				{
 					case 0:
 						// Quadrant 0 tests the node one step toward −z and quadrant 1 the node one
