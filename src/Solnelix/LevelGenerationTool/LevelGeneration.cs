@@ -370,7 +370,7 @@ namespace Solnelix.LevelGenerationTool
             // The grid is rebuilt from scratch each run so occupancy, room ownership and
             // connection flags from a previous run cannot leak into this one.
             nodeData = new List<List<List<NodeData>>>();
-            var roomCategoryCounter = 0;
+            var regionIndex = 0;
             for (var x = 0; x < LevelSettings.Settings.ShipCubesCount.x; x++)
             {
                 nodeData.Add(new List<List<NodeData>>());
@@ -382,15 +382,15 @@ namespace Solnelix.LevelGenerationTool
                         nodeData[x][y].Add(new NodeData());
 
                         // Each cell takes the first non-zero region ID listed for its region node;
-                        // if every ID is zero the counter stays 0 and the cell falls back to the
+                        // if every ID is zero the index stays 0 and the cell falls back to the
                         // first region in RegionManager.
-                        roomCategoryCounter = 0;
+                        regionIndex = 0;
                         for (var i = 0; i < RegionManager.Instance.regionData[x].regionDataY[y].regionDataZ[z].regionID.Count;
                             i++)
                         {
                             if (RegionManager.Instance.regionData[x].regionDataY[y].regionDataZ[z].regionID[i] != 0)
                             {
-                                roomCategoryCounter = RegionManager.Instance.IDToIndex(
+                                regionIndex = RegionManager.Instance.IDToIndex(
                                     RegionManager.Instance.regionData[x].regionDataY[y].regionDataZ[z].regionID[i]);
                                 break;
                             }
@@ -398,7 +398,7 @@ namespace Solnelix.LevelGenerationTool
                         // The cell inherits its primary region from the chosen region, which later
                         // decides whether the final grid pass sets its connection flags.
                         nodeData[x][y][z].primaryRegion =
-                            RegionManager.Instance.regions[roomCategoryCounter].primaryRegion;
+                            RegionManager.Instance.regions[regionIndex].primaryRegion;
                         nodeData[x][y][z].nodeType = RoomStructure.None;
                         nodeData[x][y][z].occupied = false;
                         nodeData[x][y][z].hasPipe = false;
