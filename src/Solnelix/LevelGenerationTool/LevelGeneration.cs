@@ -1010,12 +1010,10 @@ namespace Solnelix.LevelGenerationTool
         /// <param name="_doorsInUse"></param>
         public void RemoveRoom(Room _room, int _doorsInUse = 1)
         {
-            var room = _room;
-
             // Appendages are removed before the path is cancelled and the room deleted.
             RoomAppendageData.RemoveRoomAppendages(_room);
             
-            CancelPath(room, _doorsInUse, true);
+            CancelPath(_room, _doorsInUse, true);
         }
 
         /// <summary>
@@ -1028,7 +1026,6 @@ namespace Solnelix.LevelGenerationTool
         {
             // Undoes a placement: pops the room's corridor nodes, disconnects its doors, frees its
             // cells and optionally deletes it.
-            var room = _room;
 
             // Each corridor length is popped from the end of CorridorMagnitudes, matching the
             // order corridors were pushed.
@@ -1080,13 +1077,13 @@ namespace Solnelix.LevelGenerationTool
                 _room.roomDoorData[i].connected = false;
 
             // Finally, unoccupy all nodes attached to the room
-            PositionRoomLG.UnoccupyNodes(room);
+            PositionRoomLG.UnoccupyNodes(_room);
 
             // With _removeRoom false the room stays in the scene, detached and with its cells
             // freed, so it can be positioned again.
             if (_removeRoom)
             {
-                DeleteRoom(room);
+                DeleteRoom(_room);
             }
         }
 
