@@ -173,25 +173,24 @@ namespace Solnelix.LevelGenerationTool.RoomBuilding
 			// For each node, check the distance around it that cannot have the same spawned object.
 			int increment = 0;
 			Vector3 node = _node;
-			List<SeparateObjects> wraList = _objectsList;
 
 			if (_checkDoors == true && CheckForDoors(_doorDistance, node) == true)
 			{
 				return true;
 			}
 
-			for (int k = 0; k < wraList.Count; k++)
+			for (int k = 0; k < _objectsList.Count; k++)
 			{
 				increment = 0;
 				for (int x = _distanceBetweenObjs; x >= 0; x--)
 				{
 					for (int z = -increment; z <= increment; z++)
 					{
-						if (wraList[k].RegionNode == new Vector3(node.x + x, node.y, node.z + z))
+						if (_objectsList[k].RegionNode == new Vector3(node.x + x, node.y, node.z + z))
 						{
 							return true;
 						}
-						if (wraList[k].RegionNode == new Vector3(node.x - x, node.y, node.z + z))
+						if (_objectsList[k].RegionNode == new Vector3(node.x - x, node.y, node.z + z))
 						{
 							return true;
 						}
