@@ -16,8 +16,8 @@ namespace Solnelix.LevelGenerationTool.Lighting
 	public class BulbShader : MonoBehaviour
 	{
 		// holds the shaders for the two certain lights
-		Shader shader1;
-		Shader shader2;
+		Shader onShader;
+		Shader offShader;
 		/// <summary>
 		/// The object to render to.
 		/// </summary>
@@ -163,13 +163,13 @@ namespace Solnelix.LevelGenerationTool.Lighting
 		{
 			get
 			{
-				if (shader1 == null)
+				if (onShader == null)
 				{
 					// Shader.Find returns null for a shader that is not available, so the lookup
 					// repeats on later reads until it succeeds.
-					shader1 = Shader.Find("Self-Illumin/Diffuse");
+					onShader = Shader.Find("Self-Illumin/Diffuse");
 				}
-				return shader1;
+				return onShader;
 			}
 		}
 		/// <summary>
@@ -180,11 +180,11 @@ namespace Solnelix.LevelGenerationTool.Lighting
 		{
 			get
 			{
-				if (shader2 == null)
+				if (offShader == null)
 				{
-					shader2 = Shader.Find("Diffuse");
+					offShader = Shader.Find("Diffuse");
 				}
-				return shader2;
+				return offShader;
 			}
 		}
 
