@@ -344,8 +344,7 @@ namespace Solnelix.LevelGenerationTool.Occlusion
                 {
                     if (Mathf.Abs(startData.position.z - _data.position.z) > LevelSettings.Settings.CuboidDim.z * 1f)
                     {
-                        VisibilityData node = _data;
-                        VisibilityData side = node.GetNodeSide(VisibilityData.GetOppositeDirection(_data.sideID));
+                        VisibilityData side = _data.GetNodeSide(VisibilityData.GetOppositeDirection(_data.sideID));
                         if (IsOccludeNode(side, _data.sideID))
                         {
                             VisibilityData def = side.GetNodeSide(VisibilityData.GetOppositeDirection(defaultID));
@@ -366,7 +365,6 @@ namespace Solnelix.LevelGenerationTool.Occlusion
 
         private VisibilityData GetCameFrom(VisibilityData _data, VisibilityData _default)
         {
-            VisibilityData cHolder = _default;
             if (_data.cameFrom != null)
             {
                 if (_data.cameFromID == defaultID)
@@ -374,7 +372,7 @@ namespace Solnelix.LevelGenerationTool.Occlusion
                     return _data.cameFrom;
                 }
             }
-            return cHolder;
+            return _default;
         }
     }
 }
