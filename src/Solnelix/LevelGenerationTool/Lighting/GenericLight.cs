@@ -203,9 +203,9 @@ namespace Solnelix.LevelGenerationTool.Lighting
 
         void UpdateIntensity()
         {
-            if(BreakForLight && LT != ActualLightType)
+            if(BreakForLight && lastBreakLightType != ActualLightType)
             {
-                LT = ActualLightType;
+                lastBreakLightType = ActualLightType;
 #if UNITY_EDITOR
                 Debug.Break();
 #endif
@@ -340,6 +340,6 @@ namespace Solnelix.LevelGenerationTool.Lighting
             }
         }
 
-        private GenericLight.LightTypes LT;
+        private GenericLight.LightTypes lastBreakLightType;
     }
 }
