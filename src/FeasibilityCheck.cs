@@ -318,15 +318,15 @@ public class FeasibilityCheck : MonoBehaviour
                     {
                         case ConnectorType.Straight:
                             choice = Random.Range(0, 4);
-                            temp = Instantiate(leverPrefab, go.transform.TransformPoint(leverValuesList.StraightCorridorLevers[choice].Position), Quaternion.Euler(leverValuesList.StraightCorridorLevers[choice].Rotation + go.transform.rotation.eulerAngles)) as GameObject;
+                            temp = Instantiate(leverPrefab, go.transform.TransformPoint(leverValuesList.StraightCorridorLevers[choice].Position), Quaternion.Euler(leverValuesList.StraightCorridorLevers[choice].Rotation + go.transform.rotation.eulerAngles));
                             break;
                         case ConnectorType.TJunction:
                             choice = Random.Range(0, 2);
-                            temp = Instantiate(leverPrefab, go.transform.TransformPoint(leverValuesList.T_JunctionCorridorLevers[choice].Position), Quaternion.Euler(leverValuesList.T_JunctionCorridorLevers[choice].Rotation + go.transform.rotation.eulerAngles)) as GameObject;
+                            temp = Instantiate(leverPrefab, go.transform.TransformPoint(leverValuesList.T_JunctionCorridorLevers[choice].Position), Quaternion.Euler(leverValuesList.T_JunctionCorridorLevers[choice].Rotation + go.transform.rotation.eulerAngles));
                             break;
                         case ConnectorType.Corner:
                             choice = 0;
-                            temp = Instantiate(leverPrefab, go.transform.TransformPoint(leverValuesList.CornerCorridorLevers[choice].Position), Quaternion.Euler(leverValuesList.CornerCorridorLevers[choice].Rotation + go.transform.rotation.eulerAngles)) as GameObject;
+                            temp = Instantiate(leverPrefab, go.transform.TransformPoint(leverValuesList.CornerCorridorLevers[choice].Position), Quaternion.Euler(leverValuesList.CornerCorridorLevers[choice].Rotation + go.transform.rotation.eulerAngles));
                             break;
                         default:
                             success = false;

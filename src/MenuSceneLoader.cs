@@ -12,7 +12,7 @@ public class MenuSceneLoader : MonoBehaviour {
     {
         if(m_Go == null)
         {
-            m_Go = Instantiate(menuUI) as GameObject;
+            m_Go = Instantiate(menuUI);
         }
     }
 }

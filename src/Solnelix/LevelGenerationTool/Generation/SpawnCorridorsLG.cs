@@ -40,7 +40,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 			if( choice > -1 ) {
 				
 				// Create a corridor for this location
-				_corridorsInUse.Add( Instantiate( _corridorTypePrefabs[ choice ] ) as Room );
+				_corridorsInUse.Add( Instantiate( _corridorTypePrefabs[ choice ] ) );
 				
 				// Instantiate put the clone at the end of the list; the name trim below removes
 				// seven characters, the length of Unity's "(Clone)" suffix.

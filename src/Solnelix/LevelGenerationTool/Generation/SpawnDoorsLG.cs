@@ -43,7 +43,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 						new Vector3( 
 							connectionsList[ i ].x,
 							connectionsList[ i ].floor,
-							connectionsList[ i ].z ), Quaternion.identity) as DoorSpawnInfo );
+							connectionsList[ i ].z ), Quaternion.identity) );
 					
 					door = usedDoors[ usedDoors.Count - 1 ];
 

@@ -40,8 +40,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 			int jointChoice = DetermineJointRegionID( _jointPrefabs, door.regionNode, door.regionNode + rayDir );
 			
 			// Spawns the door joint
-			_jointsInUse.Add( Instantiate( _jointPrefabs[ jointChoice ]
-				) as DoorJoint );
+			_jointsInUse.Add( Instantiate( _jointPrefabs[ jointChoice ] ) );
 			
 			doorJoint = _jointsInUse[ _jointsInUse.Count - 1  ];
 			// Drops the seven-character "(Clone)" suffix before appending the index.

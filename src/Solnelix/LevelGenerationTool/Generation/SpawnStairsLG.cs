@@ -139,7 +139,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 						choice = UnityEngine.Random.Range( 0, possibleBottoms.Count );
 						
 						// bottom stairs guarentee building the level structure
-						rooms.Add( Instantiate( possibleBottoms[ choice ] ) as Room );
+						rooms.Add( Instantiate( possibleBottoms[ choice ] ) );
 						spawned = rooms[ rooms.Count - 1 ];
 						spawned.name = spawned.name.Substring( 0, spawned.name.Length - 7 ) + " (" + i + ")";
 						// PositionRoom finds the real spot, given -1 for all six placement
@@ -253,13 +253,13 @@ namespace Solnelix.LevelGenerationTool.Generation
 								if( possibleMiddles.Count > 0 && ( UnityEngine.Random.Range( 0, 100 ) <= 50 || possibleNoExitMiddles.Count == 0 ) ) {
 									choice = UnityEngine.Random.Range( 0, possibleMiddles.Count );
 									toSpawn = possibleMiddles[ choice ];
-									rooms.Add( Instantiate( toSpawn ) as Room );
+									rooms.Add( Instantiate( toSpawn ) );
 								}
 
 								else {
 									choice = UnityEngine.Random.Range( 0, possibleNoExitMiddles.Count );
 									toSpawn = possibleNoExitMiddles[ choice ];
-									rooms.Add( Instantiate( toSpawn ) as Room );
+									rooms.Add( Instantiate( toSpawn ) );
 								}
 								
 								spawned = rooms[ rooms.Count - 1 ];
@@ -365,7 +365,7 @@ namespace Solnelix.LevelGenerationTool.Generation
 
 							// Placed in the bottom's column at height stairCounter[i] and given
 							// the bottom's rotation and primary node.
-							rooms.Add( Instantiate( possibleTops[ choice ] ) as Room );
+							rooms.Add( Instantiate( possibleTops[ choice ] ) );
 							spawned = rooms[ rooms.Count - 1 ];
 							spawned.name = spawned.name.Substring( 0, spawned.name.Length - 7 ) + " (" + i + ")";
 							spawned.transform.position = Vector3.zero;

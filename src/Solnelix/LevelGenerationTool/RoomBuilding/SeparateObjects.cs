@@ -136,7 +136,7 @@ namespace Solnelix.LevelGenerationTool.RoomBuilding
 
 				if (spawnObject.Count > 0)
 				{
-					spawnedObject = Instantiate(spawnObject[UnityEngine.Random.Range(0, spawnObject.Count)], transform.position, transform.rotation) as GameObject;
+					spawnedObject = Instantiate(spawnObject[UnityEngine.Random.Range(0, spawnObject.Count)], transform.position, transform.rotation);
 					spawnedObject.transform.parent = transform;
 				}
 			}
